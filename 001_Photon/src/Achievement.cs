@@ -1,0 +1,38 @@
+/// <summary>
+/// Values run implicitly from 0 in order, so inserting a member renumbers every later one; an unset
+/// field reads COMPLETED_LEVEL_1.
+/// </summary>
+public enum Achievement {
+    COMPLETED_LEVEL_1,
+    COMPLETED_LEVEL_2,
+    COMPLETED_LEVEL_3,
+    COMPLETED_LEVEL_4,
+    FIND_ALL_GAPS,
+    WIN_10_EVENTS,
+    WIN_50_EVENTS,
+    WIN_100_EVENTS,
+    GET_SPECIAL_CARS,
+    HONK_100_TIMES,
+    COLLECT_5_CARS,
+    COLLECT_10_CARS,
+    COLLECT_20_CARS,
+    COLLECT_30_CARS,
+    SPIN_1080,
+    AIRTIME_6_SEC,
+    TRIPLE_FRONTFLIP,
+    TRIPLE_BACKFLIP,
+    FRONT_AND_BACKFLIP,
+    DRIFT_500M,
+    LEFT_LEVEL,
+    SHOT_PLAYER,
+    FULLY_LEVEL_CAR,
+    FULLY_LEVEL_5_CARS,
+    FULLY_LEVEL_10_CARS,
+    FULLY_LEVEL_20_CARS,
+    FULLY_LEVEL_30_CARS,
+    HIGH_COMBO_SCORE,
+    EXPLODED_BOMB,
+    TAGGED_25_OBJECTS,
+    WIN_RACE_AGAINST_3,
+    FIND_THE_GAP
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Waiting is 0, the value before any phase is assigned.
+/// </summary>
+public enum GameEventState {
+    Waiting,
+    Warmup,
+    InEvent,
+    WaitingForOthers
+}
