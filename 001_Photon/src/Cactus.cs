@@ -35,7 +35,7 @@ public class Cactus : MonoBehaviour
 			
 			EffectsManager.SP.SpawnEffect("VehicleCollision", collision.contacts[0].point + Vector3.up * 0.75f);
 			// The integer Random.Range excludes its maximum, so the clip number is 1 to 3.
-			AudioSource soundSource = AudioManager.SP.PlaySound("car-colission-0" + Random.Range(1,4), null, false, Random.Range(0.1f,0.5f));
+			AudioSource soundSource = AudioManager.SP.PlaySound("car-colission-0" + Random.Range(1,4), null, false, Random.Range(0.1f,0.5f), true, 1f);
 			
 			if(soundSource != null) soundSource.transform.position = collision.contacts[0].point;
 			

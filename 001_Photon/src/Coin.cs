@@ -42,7 +42,7 @@ public class Coin : Photon.MonoBehaviour
 		coinType = type;
 
 		// If coin's type is unspecified we attempt to assign it randomly
-		if (coinType == CoinType.Unspecified)
+		if (coinType == CoinType.Random)
 		{
 			coinType = CoinType.Yellow;
 			if (Random.value < 0.25f)

@@ -459,7 +459,7 @@ public class EventManager : Photon.MonoBehaviour
 	{
 		if (currentEvent != null)
 		{
-			currentEvent.EventEnd();
+			currentEvent.EventEnd(null);
 		}
 		RemoveEventInfo();
 	}

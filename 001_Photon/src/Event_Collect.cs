@@ -122,17 +122,17 @@ public class Event_Collect : BaseEvent
             if (type == CoinType.Yellow)
             {
                 value = 10;
-                EventGUI.SP.ShowFeedback(Language.Get("COLLECT_COIN", "Game") + " +10", Color.yellow);
+                EventGUI.SP.ShowFeedback(Language.Get("COLLECT_COIN", "Game") + " +10", Color.yellow, 1f);
             }
             if (type == CoinType.Blue)
             {
                 value = 25;
-                EventGUI.SP.ShowFeedback(Language.Get("COLLECT_BLUECOIN", "Game") + " +25", Color.blue);
+                EventGUI.SP.ShowFeedback(Language.Get("COLLECT_BLUECOIN", "Game") + " +25", Color.blue, 1f);
             }
             else if (type == CoinType.Red)
             {
                 value = 50;
-                EventGUI.SP.ShowFeedback(Language.Get("COLLECT_REDCOIN", "Game") + " +50", Color.red);
+                EventGUI.SP.ShowFeedback(Language.Get("COLLECT_REDCOIN", "Game") + " +50", Color.red, 1f);
             }
             currentScore += value;
         }

@@ -83,7 +83,7 @@ public class Event_KingOfTheCrown : BaseEvent
         if (newTarget == null)
             Debug.LogError("Error Alex, KotC event received newtarget=null");
         else if (newTarget == PhotonNetwork.player)
-            EventGUI.SP.ShowFeedback(Language.Get("EVENT_YOUREIT", "Game"), Color.green);
+            EventGUI.SP.ShowFeedback(Language.Get("EVENT_YOUREIT", "Game"), Color.green, 1f);
         else if (currentTarget == PhotonNetwork.player)
             EventGUI.SP.ShowFeedback(Language.Get("EVENT_RUNAWAY", "Game"), Color.red, 1f);
         else

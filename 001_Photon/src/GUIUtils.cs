@@ -148,7 +148,7 @@ public class GUIUtils : MonoBehaviour
         // Game input returns only in a game scene with no menu open; otherwise the UI-only map
         // stays.
         if (GameUtils.IsGameScene() && !GameGUI.showingMenu)
-            RewiredCD3.SwitchToMapCategory(RewiredCD3.CD3_RewiredCategoryMaps.Input);
+            RewiredCD3.SwitchToMapCategory(RewiredCD3.CD3_RewiredCategoryMaps.Default);
         else
             RewiredCD3.SwitchToMapCategory(RewiredCD3.CD3_RewiredCategoryMaps.UIOnly);
     }
@@ -161,7 +161,7 @@ public class GUIUtils : MonoBehaviour
 		popupRoot.SetActive(false);
 
         if (GameUtils.IsGameScene() && !GameGUI.showingMenu)
-            RewiredCD3.SwitchToMapCategory(RewiredCD3.CD3_RewiredCategoryMaps.Input);
+            RewiredCD3.SwitchToMapCategory(RewiredCD3.CD3_RewiredCategoryMaps.Default);
         else
             RewiredCD3.SwitchToMapCategory(RewiredCD3.CD3_RewiredCategoryMaps.UIOnly);
     }
@@ -171,7 +171,7 @@ public class GUIUtils : MonoBehaviour
 		popupRoot.SetActive(false);
 
         if (GameUtils.IsGameScene() && !GameGUI.showingMenu)
-            RewiredCD3.SwitchToMapCategory(RewiredCD3.CD3_RewiredCategoryMaps.Input);
+            RewiredCD3.SwitchToMapCategory(RewiredCD3.CD3_RewiredCategoryMaps.Default);
         else
             RewiredCD3.SwitchToMapCategory(RewiredCD3.CD3_RewiredCategoryMaps.UIOnly);
     }

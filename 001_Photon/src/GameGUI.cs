@@ -594,7 +594,7 @@ public class GameGUI : MonoBehaviour
         set
         {
             m_showingMenu = value;
-            RewiredCD3.SwitchToMapCategory(value ? RewiredCD3.CD3_RewiredCategoryMaps.Menu : RewiredCD3.CD3_RewiredCategoryMaps.Game);
+            RewiredCD3.SwitchToMapCategory(value ? RewiredCD3.CD3_RewiredCategoryMaps.UIOnly : RewiredCD3.CD3_RewiredCategoryMaps.Default);
         }
     }
 

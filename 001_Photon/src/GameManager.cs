@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using UnityCustomControls.Legacy;
 
 public class GameManager : Photon.MonoBehaviour
 {
@@ -632,7 +631,7 @@ public class GameManager : Photon.MonoBehaviour
 		GetComponent<EventManager>().enabled = true;
 
 		// The menu input map is chosen while the menu is open or a UI object is selected.
-		RewiredCD3.SwitchToMapCategory(!(GameGUI.showingMenu  ||  (UICamera.selectedObject != null && UICamera.selectedObject.activeInHierarchy)) ? RewiredCD3.CD3_RewiredCategoryMaps.INGAME :RewiredCD3.CD3_RewiredCategoryMaps.INGAME_OPENED_MENU);
+		RewiredCD3.SwitchToMapCategory(!(GameGUI.showingMenu  ||  (UICamera.selectedObject != null && UICamera.selectedObject.activeInHierarchy)) ? RewiredCD3.CD3_RewiredCategoryMaps.Default :RewiredCD3.CD3_RewiredCategoryMaps.UIOnly);
 	}
 
 	static int offlineArea = 0;

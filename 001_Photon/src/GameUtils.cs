@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
 using UnityEngine.SceneManagement;
-using M2H;
-using Photon;
 
 public class GameUtils : MonoBehaviour {  
     public static int gameversion_network = 14;

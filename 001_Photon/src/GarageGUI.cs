@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using M2H;
 
 /// <summary>
 /// Garage screen controller; SP is set in Awake so other menu code can reach the single instance.

@@ -218,7 +218,7 @@ float prevProgress = 0;
 public void CheckLevelProgress(){
 	float progress = GetLevelProgress();
 	Achievements.SP.CheckLevelComplete(currentLevel,progress);
-	if(GameUtils.AreWeInGame(false)){
+	if(GameUtils.AreWeInGame()){
 		if(progress > prevProgress) {
 			int percent = Mathf.FloorToInt(progress*10);
 			if(percent > Mathf.FloorToInt(prevProgress*10)) {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Photon;
 
 public class LookAtCamera : MonoBehaviour {
     public bool dontLookYAxis = true;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 using UnityEngine;
-using M2H;
 
 public class LeaderboardsItem {
 

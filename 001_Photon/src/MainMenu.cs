@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using MINEVEL;
 
 using UnityEngine.SocialPlatforms;
 using UnityEngine.SceneManagement;
@@ -88,7 +87,7 @@ public class MainMenu : MonoBehaviour
             PlayerManager.SP.selectedLevel = 4;
         }
 
-        MINEVELMobileAds.SP.CheckShowInterstitialAd(MINEVELMobileAds.AdMoment.MediumMoment);
+        M2HMobileAds.SP.CheckShowInterstitialAd(M2HMobileAds.AdMoment.MediumMoment);
         GameUtils.CheckAskForReview();
         
         // Everything below reads player data, so wait until PlayerManager has loaded it.
@@ -124,7 +123,7 @@ public class MainMenu : MonoBehaviour
 
 
         // Score is the level float times 1000. For example, 12.345 is posted as 12345.
-        MINEVELLeaderBoards.SP.PostHighScore("", (int)(PlayerManager.SP.GetPlayerLevelFloat()*1000));
+        M2HLeaderBoards.SP.PostHighScore("", (int)(PlayerManager.SP.GetPlayerLevelFloat()*1000));
     }
 
     float lastFPSTime = 0;
@@ -265,23 +264,23 @@ public class MainMenu : MonoBehaviour
 
         if (!didLeaderboards)
         {
-            while (!MINEVELLeaderBoards.SP.highscoresReady)
+            while (!M2HLeaderBoards.SP.highscoresReady)
             {
                 yield return 0;
             }
 
-            for (int i = 1; i <= MINEVELLeaderBoards.SP.numberOfItems; i++)
+            for (int i = 1; i <= M2HLeaderBoards.SP.numberOfItems; i++)
             {
                 // A list shorter than numberOfItems leaves its remaining rows untouched.
-                if(i <= MINEVELLeaderBoards.SP.worldItems.Count)
+                if(i <= M2HLeaderBoards.SP.worldItems.Count)
                 {
-                    MainMenuGUI.SP.SetLeaderboards(i + ".  " + MINEVELLeaderBoards.SP.worldItems[i - 1].name, i - 1, 
-                                                    MINEVELLeaderBoards.SP.worldItems[i - 1].score, "World");
+                    MainMenuGUI.SP.SetLeaderboards(i + ".  " + M2HLeaderBoards.SP.worldItems[i - 1].name, i - 1, 
+                                                    M2HLeaderBoards.SP.worldItems[i - 1].score, "World");
                 }
 
-                if(i <= MINEVELLeaderBoards.SP.friendsItems.Count) {
-                    MainMenuGUI.SP.SetLeaderboards( i + ".  " + MINEVELLeaderBoards.SP.friendsItems[i - 1].name, i - 1, 
-                                                    MINEVELLeaderBoards.SP.friendsItems[i - 1].score, "Friends");
+                if(i <= M2HLeaderBoards.SP.friendsItems.Count) {
+                    MainMenuGUI.SP.SetLeaderboards( i + ".  " + M2HLeaderBoards.SP.friendsItems[i - 1].name, i - 1, 
+                                                    M2HLeaderBoards.SP.friendsItems[i - 1].score, "Friends");
                 }
             }
 
@@ -422,7 +421,7 @@ public class MainMenu : MonoBehaviour
         lastLoadFrameTime = Time.realtimeSinceStartup;
 
         Debug.Log("DoPlayLevel: " + (levelNr));
-        MINEVELMobileAds.SP.CheckShowInterstitialAd(MINEVELMobileAds.AdMoment.GoodMoment);
+        M2HMobileAds.SP.CheckShowInterstitialAd(M2HMobileAds.AdMoment.GoodMoment);
         while(!Application.CanStreamedLevelBeLoaded(levelNr)) {
             yield return 0;
         }
@@ -596,7 +595,7 @@ public class MainMenu : MonoBehaviour
 
     void OnPhotonJoinRoomFailed()
     {
-        if (GameUtils.IsSteam() && MINEVELSteamworks.SP.JustTriedFriendJoin())
+        if (GameUtils.IsSteam() && M2HSteamworks.SP.JustTriedFriendJoin())
         {
             ShowNoticePopup("Notice", "Could not join friend: her/his game is full right now");
         }

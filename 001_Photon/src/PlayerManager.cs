@@ -128,7 +128,7 @@ public class PlayerManager : MonoBehaviour
 	/// </summary>
 	IEnumerator Start()
 	{
-		while (GameUtils.IsSteam() && (MINEVELSteamworks.SP == null || !MINEVELSteamworks.SP.DoneWithSetup()))
+		while (GameUtils.IsSteam() && (M2HSteamworks.SP == null || !M2HSteamworks.SP.DoneWithSetup()))
 		{
 			yield return 0;
 		}
@@ -334,7 +334,7 @@ public class PlayerManager : MonoBehaviour
 			// The index checks depend on the order of carPrefabNames. Every car with a special
 			// unlock type is also locked on web.
 			cars[i].lockedOnWeb = (
-				cars[i].specialUnlockType != CarSpecialUnlockType.None || 
+				cars[i].specialUnlockType != CarSpecialUnlockType.none || 
 				i == 7 || //tank 30 ton
 				i == 15 || //litto truck
 				i == 23 || //fish electric
@@ -474,7 +474,7 @@ public class PlayerManager : MonoBehaviour
 		{
 			if (GameUtils.IsSteam())
 			{
-				MINEVELSteamworks.SP.UploadPersonalXPToLeaderboard();
+				M2HSteamworks.SP.UploadPersonalXPToLeaderboard();
 			}
 
 			PlayerPrefs.Save();
@@ -640,7 +640,7 @@ public class PlayerManager : MonoBehaviour
 					GetPlayerLevel() >= carInfo.levelNeeded
 				   )
 				{
-					if (carInfo.specialUnlockType == CarSpecialUnlockType.None || carInfo.canBePurchased)
+					if (carInfo.specialUnlockType == CarSpecialUnlockType.none || carInfo.canBePurchased)
 					{
 						if (!GameUtils.IsWeb() || !carInfo.lockedOnWeb)
 						{
@@ -687,7 +687,7 @@ public class PlayerManager : MonoBehaviour
 					GetPlayerLevel() >= carInfo.levelNeeded
 				   )
 				{
-					if (carInfo.specialUnlockType == CarSpecialUnlockType.None || carInfo.canBePurchased)
+					if (carInfo.specialUnlockType == CarSpecialUnlockType.none || carInfo.canBePurchased)
 					{
 						if (!GameUtils.IsWeb() || !carInfo.lockedOnWeb)
 						{

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.IO;
 
-using MINEVEL;
 
 public class PreHash : MonoBehaviour
 {

@@ -56,7 +56,7 @@ public class ShopGUI : MonoBehaviour
 	
 	public void CloseShopWindow()
 	{
-		GUIUtils.SP.Deactivate(mainPanel.gameObject);
+		GUIUtils.SP.Deactivate(mainPanel.gameObject, 0);
 	}
 	
 	public void UpdateCash()

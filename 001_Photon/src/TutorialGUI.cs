@@ -174,7 +174,7 @@ public class TutorialGUI : MonoBehaviour
 	{
 		Cursor.visible = false;
 		// Restores the input maps that match whether a menu is showing.
-		RewiredCD3.SwitchToMapCategory((!GameGUI.showingMenu) ? RewiredCD3.CD3_RewiredCategoryMaps.GameOnly : RewiredCD3.CD3_RewiredCategoryMaps.UIOnly);
+		RewiredCD3.SwitchToMapCategory((!GameGUI.showingMenu) ? RewiredCD3.CD3_RewiredCategoryMaps.Default : RewiredCD3.CD3_RewiredCategoryMaps.UIOnly);
 		this.tutWindow.gameObject.SetActive(false);
 		this.endWindowBG.gameObject.SetActive(false);
 		this.endWindoww.gameObject.SetActive(false);

@@ -1,0 +1,5 @@
+/// <summary>
+/// Platform configuration handed to SystemConnector.Init. The desktop modules need no settings.
+/// </summary>
+public class ConfigGDT {
+}

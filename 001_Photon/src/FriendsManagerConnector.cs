@@ -1,0 +1,5 @@
+public static class FriendsManagerConnector {
+  public delegate void GotFriendListDelegate();
+  public delegate void FriendListUpdatedDelegate();
+  public delegate void FriendsListErrorDelegate();
+}

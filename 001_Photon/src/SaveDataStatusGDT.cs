@@ -1,0 +1,5 @@
+public enum SaveDataStatusGDT {
+  OK,
+  LoadError,
+  DeleteError
+}
