@@ -71,7 +71,8 @@ public static class Boot
 			ParameterInfo[] ps = c.GetParameters();
 			if (ps.Length == 1 && ps[0].ParameterType != v.GetType() && ps[0].ParameterType.IsInstanceOfType(v) && ps[0].ParameterType.IsInterface) return c.Invoke(new object[] { v });
 		}
-		return v;
+		// A module (SystemConnector's, LeaderboardsConnector's, NetworkingConnector.SP) is made anew.
+		return v.GetType().GetConstructor(System.Type.EmptyTypes) != null ? Activator.CreateInstance(v.GetType()) : v;
 	}
 
 	/// <summary>

@@ -159,6 +159,14 @@ public static class Commands
 	{
 		Scene scene = SceneManager.GetActiveScene();
 		Console.WriteLine("scene " + scene.name + " (" + scene.buildIndex + ")");
+		GameObject car = GameManager.SP ? GameManager.SP.GetPlayer() : null;
+		if (car)
+		{
+			Vector3 p = car.transform.position;
+			PlayerController pc = car.GetComponent<PlayerController>();
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "car {0} at ({1:F1}, {2:F1}, {3:F1}) heading {4:F0}, speed {5:F1} m/s, boost {6:F1}/{7:F1}",
+				car.name, p.x, p.y, p.z, car.transform.eulerAngles.y, car.GetComponent<Rigidbody>().velocity.magnitude, pc.boostLeft, pc.maxBoost));
+		}
 		List<string> panels = new List<string>();
 		foreach (UIPanel p in UnityEngine.Object.FindObjectsOfType<UIPanel>())
 		{
@@ -181,10 +189,37 @@ public static class Commands
 		{
 			if (Visible(p)) Print(p, "<" + p.selection + "> of " + string.Join(", ", p.items));
 		}
+		foreach (UISprite s in UnityEngine.Object.FindObjectsOfType<UISprite>())
+		{
+			if (Visible(s) && (s.spriteName != "" || s.color != Color.white)) Print(s, "sprite " + s.spriteName + " " + s.color);
+		}
+		// Each vehicle's paint, as its body (the renderers that are not wheels) shows it.
+		foreach (VehicleColor v in UnityEngine.Object.FindObjectsOfType<VehicleColor>())
+		{
+			foreach (Renderer r in v.GetComponentsInChildren<Renderer>())
+			{
+				if (r.GetComponent<Wheel>() || r.sharedMaterial == null) continue;
+				Material m = r.sharedMaterial;
+				Texture camo = m.GetTexture("_Camo");
+				Print(v, "paint " + m.color + " / " + m.GetColor("_Color2") + (camo ? " camo " + camo.name : ""));
+				break;
+			}
+		}
 		foreach (string g in GUI.Record) Console.WriteLine("gui: " + Flat(g));
 	}
 
-	static bool Visible(Behaviour b) { return b && b.enabled && b.gameObject.activeInHierarchy; }
+	static bool Visible(Behaviour b) { return b && b.enabled && b.gameObject.activeInHierarchy && Drawn(b.transform); }
+
+	/// <summary>A widget under a camera is drawn only while that camera is on (F11 turns the GUI camera off).</summary>
+	static bool Drawn(Transform t)
+	{
+		for (; t != null; t = t.parent)
+		{
+			Camera cam = t.GetComponent<Camera>();
+			if (cam && !cam.enabled) return false;
+		}
+		return true;
+	}
 
 	static void Print(Component c, string text) { Console.WriteLine(c.gameObject.name + ": " + Flat(text)); }
 

@@ -72,7 +72,7 @@ public static class Prefabs
 
 			for (int i = 0; i < CarNames.Length; i++) Host.RegisterResource("Vehicles/" + CarNames[i], Vehicle(CarNames[i], i, false));
 			for (int i = 0; i < TankNames.Length; i++) Host.RegisterResource("VehiclesTanks/" + TankNames[i], Vehicle(TankNames[i], i, true));
-			// Coin, PickupCrate, Bomb and the other in-level prefabs come with the level work.
+			Scenes.LevelPrefabs();
 		}
 		finally
 		{
@@ -98,7 +98,9 @@ public static class Prefabs
 	static GameObject Vehicle(string name, int index, bool tank)
 	{
 		GameObject go = new GameObject(name);
-		go.AddComponent<Rigidbody>();
+		go.tag = "Player";
+		// VehiclePhysics applies the chassis' own gravity.
+		go.AddComponent<Rigidbody>().useGravity = false;
 		go.AddComponent<BoxCollider>().size = tank ? new Vector3(3f, 1.5f, 5f) : new Vector3(2f, 1f, 4f);
 		go.AddComponent<VehiclePhysics>();
 		go.AddComponent<VehicleStunting>();
@@ -121,7 +123,7 @@ public static class Prefabs
 		stats.boost = Mathf.Clamp(tier + index % 3 - 1, 1, 10);
 		stats.handling = Mathf.Clamp(tier + 1 - index % 2, 1, 10);
 
-		Scenes.Obj("body", go.transform).AddComponent<MeshRenderer>();
+		Scenes.Obj("mesh", go.transform).AddComponent<MeshRenderer>();
 		float x = tank ? 1.3f : 0.9f, z = tank ? 1.8f : 1.4f;
 		foreach (Vector3 p in new[] { new Vector3(-x, 0f, z), new Vector3(x, 0f, z), new Vector3(-x, 0f, -z), new Vector3(x, 0f, -z) })
 		{
@@ -139,6 +141,7 @@ public static class Prefabs
 			Scenes.Add<Shooter>("machinegun", turret);
 		}
 		foreach (Component c in go.GetComponentsInChildren<Component>()) Scenes.Defaults(c);
+		Scenes.TuneVehicle(go, stats);
 		return go;
 	}
 }

@@ -14,12 +14,12 @@ public static partial class Scenes
 		Host.RegisterScene(1, "MainMenu", BuildMainMenu);
 		// Scenes 2-8 get their builders with the garage, level and tank work; until then each
 		// loads empty under its name, so a load shows where it went.
-		Host.RegisterScene(2, "Garage", NotBuiltYet);
-		Host.RegisterScene(3, "Canyons", NotBuiltYet);
-		Host.RegisterScene(4, "Tropical", NotBuiltYet);
-		Host.RegisterScene(5, "Forest", NotBuiltYet);
-		Host.RegisterScene(6, "Snow", NotBuiltYet);
-		Host.RegisterScene(7, "TankGarage", NotBuiltYet);
+		Host.RegisterScene(2, "Garage", BuildGarage);
+		Host.RegisterScene(3, "Canyons", Level(0));
+		Host.RegisterScene(4, "Tropical", Level(1));
+		Host.RegisterScene(5, "Forest", Level(2));
+		Host.RegisterScene(6, "Snow", Level(3));
+		Host.RegisterScene(7, "TankGarage", BuildTankGarage);
 		Host.RegisterScene(8, "TankBattles", NotBuiltYet);
 	}
 

@@ -4,6 +4,19 @@ public class CheckSwipes : MonoBehaviour
 {
 	private void Update()
 	{
+		if (Input.GetMouseButtonDown(0))
+		{
+			couldBeSwipe = true;
+			startPos = Input.mousePosition;
+			startTime = Time.time;
+		}
+		else if (couldBeSwipe && Input.GetMouseButtonUp(0))
+		{
+			couldBeSwipe = false;
+			float dist = Input.mousePosition.x - startPos.x;
+			if (Time.time - startTime <= maxSwipeTime && Mathf.Abs(dist) >= minSwipeDist)
+				SendMessage(dist < 0 ? "OnSwipeLeft" : "OnSwipeRight", SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	private float minSwipeDist = 40f;

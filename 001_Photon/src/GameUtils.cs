@@ -12,13 +12,14 @@ public class GameUtils : MonoBehaviour {
     public static GameUtils SP;
 
     public static int lastLevelLoaded = 1; // Keep as 1 here
-    int currentLoadedLevel = 1;
+    static int currentLoadedLevel = 1;
 
     private void Awake() {
         SP = this;
+        connectRoutine = null;
         transform.position = Vector3.zero;
         // activeSceneChanged passes the new scene second, so its build index is the one recorded.
-        SceneManager.activeSceneChanged += (scene, scene2)=>{ OnMyLevelWasLoaded(scene2.buildIndex);};
+        SceneManager.activeSceneChanged += (scene, scene2)=>{ if (SP == this) OnMyLevelWasLoaded(scene2.buildIndex);};
     }
 
      private void OnMyLevelWasLoaded(int level) {
@@ -131,6 +132,7 @@ public class GameUtils : MonoBehaviour {
         PhotonNetwork.AuthValues.SetAuthParameters(Application.platform + "||" + Application.absoluteURL + "||" + buildSettings.gameVersion + "||" + steamHexKey + "||" + SystemInfo.deviceUniqueIdentifier + "||" + storeName + "||" + steamAppID, "" + gameversion_network);
         PingCloudRegions.ConnectToBestRegion(gameversion_network + "");    
         NetworkingConnector.SP.UsedAuthCode();   
+        yield return 0;
          connectRoutine = null;
     }
 

@@ -17,17 +17,20 @@ public class M2HIAP : MonoBehaviour, IStoreListener {
 		products.Add (SetCase("CD2cash5"),OnlineSettings.GetInt("CD2cash5",1650000,true));
 		products.Add (SetCase("CD2cash6"),OnlineSettings.GetInt("CD2cash6",4500000,true));
 		products.Add (SetCase("CD2cash7"),OnlineSettings.GetInt("CD2cash7",7500000,true));
-		products.Add (SetCase("CD2bundleday"),OnlineSettings.GetInt("CD2bundleday",200000,true));
-		products.Add (SetCase("CD2bundleweek"),OnlineSettings.GetInt("CD2bundleweek",1000000,true));
 		products.Add (SetCase("CD2boostcashday"),0);
 		products.Add (SetCase("CD2boostcashweek"),0);
 		products.Add (SetCase("CD2boostxpday"),0);
 		products.Add (SetCase("CD2boostxpweek"),0);
+		products.Add (SetCase("CD2bundleday"),OnlineSettings.GetInt("CD2bundleday",200000,true));
+		products.Add (SetCase("CD2bundleweek"),OnlineSettings.GetInt("CD2bundleweek",1000000,true));
 		products.Add (SetCase("CD2sabotageshady"),0);
 		
 		IAPNames = new List<string>(products.Keys).ToArray();
 		
 		IAPprices = new float[IAPNames.Length];
+		ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+		foreach (string id in IAPNames) builder.AddProduct(id, ProductType.Consumable);
+		UnityPurchasing.Initialize(this, builder);
 	}
 
 	public static bool hasBoughtAdRemove {

@@ -14,9 +14,9 @@ public class M2HLeaderBoards : MonoBehaviour {
 	public static M2HLeaderBoards SP;
 	
 	[NonSerialized]
-	public List<LeaderboardsItem> worldItems;
+	public List<LeaderboardsItem> worldItems = new List<LeaderboardsItem>();
 	[NonSerialized]
-	public List<LeaderboardsItem> friendsItems;
+	public List<LeaderboardsItem> friendsItems = new List<LeaderboardsItem>();
 	[NonSerialized]
 	public int numberOfItems = 100;	
 	public bool highscoresReady = true;

@@ -156,6 +156,7 @@ public class OptionsGUI : MonoBehaviour
 	{
 		// The list's selection is read only once its UIButtonKeys is active and enabled; newL as
 		// passed is replaced by it.
+		yield return 0;
 		while(!languageList.GetComponent<UIButtonKeys>().isActiveAndEnabled)
 			yield return 0;
 			

@@ -371,6 +371,7 @@ public class PlayerManager : MonoBehaviour
 		// Colors default to a random index when not saved.
 		color1 = PlayerPrefs.GetInt("color1", Random.Range(0, allColors.Length));
 		color2 = PlayerPrefs.GetInt("color2", Random.Range(0, allColors.Length));
+		camo = PlayerPrefs.GetInt("camo", 0);
 
 		// With no saved total, lifetime earnings start at the current cash.
 		totalCashEarned = PlayerPrefs.GetInt("totalCash", GetCash());

@@ -18,6 +18,8 @@ public class Preloader : MonoBehaviour
     {
         // Keeps background scene loading from competing with the intro video.
         Application.backgroundLoadingPriority = ThreadPriority.Low;
+        OptionsController.InitResolution();
+        OptionsController.InitQuality();
         
         if (GameUtils.IsSteam())
         {

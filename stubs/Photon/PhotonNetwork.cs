@@ -129,9 +129,16 @@ public static class PingCloudRegions
 	public static CloudServerRegion closestRegion = CloudServerRegion.EU;
 	public static bool haveClosestRegion { get { return PhotonNetwork.S.regionChosen; } }
 
-	public static void RefreshCloudServerRating() { /* every ping goes unanswered: haveClosestRegion stays as it is */ }
+	const string prefsKey = "PUNCloudBestRegion";
 
-	public static void OverrideRegion(CloudServerRegion region) { closestRegion = region; PhotonNetwork.S.regionChosen = true; }
+	// Every ping goes unanswered: only a region the player chose before (kept in PlayerPrefs, as PUN keeps it) is taken.
+	public static void RefreshCloudServerRating()
+	{
+		CloudServerRegion saved;
+		if (Enum.TryParse(PlayerPrefs.GetString(prefsKey, ""), out saved)) { closestRegion = saved; PhotonNetwork.S.regionChosen = true; }
+	}
+
+	public static void OverrideRegion(CloudServerRegion region) { closestRegion = region; PhotonNetwork.S.regionChosen = true; PlayerPrefs.SetString(prefsKey, region.ToString()); }
 
 	public static void ConnectToBestRegion(string appVersion) { PhotonNetwork.Connect(); }
 }
@@ -195,7 +202,8 @@ public static class PhotonNetwork
 	public static bool insideLobby { get { return false; } }
 	public static bool isMasterClient { get { return S.offline; } }
 	public static PhotonPlayer masterClient { get { return S.offline ? S.local : null; } }
-	public static PhotonPlayer[] playerList { get { return S.offline ? new[] { S.local } : new PhotonPlayer[0]; } }
+	// As in PUN, the local player is always listed (id -1 outside a room).
+	public static PhotonPlayer[] playerList { get { return new[] { S.local }; } }
 	public static PhotonPlayer[] otherPlayers { get { return new PhotonPlayer[0]; } }
 	public static double time { get { return Time.time; } }
 	public static int GetPing() { return 0; }
