@@ -152,8 +152,8 @@ public static class Commands
 	}
 
 	/// <summary>
-	/// What the screen shows: the scene, the open panels, every visible widget with text or state (by its object's
-	/// name), and the IMGUI texts of the last frame.
+	/// What the screen shows: the scene (in a level, the player's car: position, heading, speed, boost), the open
+	/// panels, every visible widget with text or state (by its object's name), and the IMGUI texts of the last frame.
 	/// </summary>
 	static void Show()
 	{
@@ -188,6 +188,10 @@ public static class Commands
 		foreach (UIPopupList p in UnityEngine.Object.FindObjectsOfType<UIPopupList>())
 		{
 			if (Visible(p)) Print(p, "<" + p.selection + "> of " + string.Join(", ", p.items));
+		}
+		foreach (UISlider s in UnityEngine.Object.FindObjectsOfType<UISlider>())
+		{
+			if (Visible(s)) Print(s, "bar " + s.sliderValue.ToString("0.00", CultureInfo.InvariantCulture));
 		}
 		foreach (UISprite s in UnityEngine.Object.FindObjectsOfType<UISprite>())
 		{

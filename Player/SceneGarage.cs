@@ -31,7 +31,7 @@ public static partial class Scenes
 		ground.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
 
 		TutorialWindows(Add<TutorialGUI>("TutorialGUI"));
-		GarageWidgets(Add<GarageGUI>("GarageGUI"), garage.gameObject);
+		GarageWidgets(Add<GarageGUI>("GarageGUI"), garage.gameObject, tank);
 		Shop();
 
 		FreeCreditsGUI free = Add<FreeCreditsGUI>("FreeCreditsGUI");
@@ -45,7 +45,7 @@ public static partial class Scenes
 	/// The buy and select buttons pulse in the tutorial (TweenScale) and, like the arrows and the back
 	/// button, carry the joystick links (UIButtonKeys). The three faders end in Garage's handlers.
 	/// </summary>
-	static void GarageWidgets(GarageGUI gui, GameObject garage)
+	static void GarageWidgets(GarageGUI gui, GameObject garage, bool tank)
 	{
 		gui.fadeOutPlay = Fader("fadeOutPlay", gui, garage, "SelectCar");
 		gui.fadeOutBack = Fader("fadeOutBack", gui, garage, "BackToMain");
@@ -72,5 +72,9 @@ public static partial class Scenes
 		gui.newText.gameObject.AddComponent<UILabel>().text = "NEW";
 		Add<UILabel>("socialMediaText", gui.socialMediaInfo.transform).text = "Share the game on Facebook or Twitter to unlock this car";
 		Off(gui.socialMediaInfo, gui.newText, gui.mobileBadges);
+		// The tank stats, the kills and the colour swatches only the tank garage shows.
+		if (!tank)
+			Off(gui.weightSlider, gui.fireRateSlider, gui.firePowerSlider, gui.weightText, gui.fireRateText, gui.firePowerText,
+				gui.tankKDR, gui.tankGlobalStats, gui.color1, gui.color2, gui.camo);
 	}
 }

@@ -217,8 +217,8 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// The in-level prefabs (made between Host.BeginPrefabs and EndPrefabs): "Coin" and
-	/// "PickupCrate" as the events load them, the cash-added label and the effects, which fade out
+	/// The in-level prefabs (made between Host.BeginPrefabs and EndPrefabs): "Coin", "PickupCrate"
+	/// and "Bomb" as the events load them, the cash-added label and the effects, which fade out
 	/// and remove themselves (FadeOutTintColor) as their particles would.
 	/// </summary>
 	public static void LevelPrefabs()
@@ -239,6 +239,9 @@ public static partial class Scenes
 		crate.nitroTexture = new Texture2D(4, 4) { name = "crate_nitro" };
 		crate.rapidTexture = new Texture2D(4, 4) { name = "crate_rapid" };
 		Host.RegisterResource("PickupCrate", crate.gameObject);
+
+		// Event_KingOfTheCrown's bomb, carried above the holder's car.
+		Host.RegisterResource("Bomb", Obj("Bomb").AddComponent<MeshRenderer>().gameObject);
 
 		cashAddedTemplate = new GameObject("cashAdded");
 		cashAddedTemplate.AddComponent<UILabel>();

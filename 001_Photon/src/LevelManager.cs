@@ -48,7 +48,7 @@ void Awake () {
 	SP = this;
 	
 	SceneManager.activeSceneChanged += (scene,scene2) => {
-		OnMyLevelWasLoaded(scene2.buildIndex);
+		if(SP == this) OnMyLevelWasLoaded(scene2.buildIndex);
 	};
 }
 

@@ -126,7 +126,7 @@ public static class Extensions
 // Region pinging needs the Photon cloud, which cannot be reached here: no region is ever rated.
 public static class PingCloudRegions
 {
-	public static CloudServerRegion closestRegion = CloudServerRegion.EU;
+	public static CloudServerRegion closestRegion { get { return PhotonNetwork.S.region; } set { PhotonNetwork.S.region = value; } }
 	public static bool haveClosestRegion { get { return PhotonNetwork.S.regionChosen; } }
 
 	const string prefsKey = "PUNCloudBestRegion";
@@ -169,6 +169,7 @@ public static class PhotonNetwork
 	{
 		internal float seen;
 		internal bool offline, connecting, regionChosen;
+		internal CloudServerRegion region = CloudServerRegion.EU;
 		internal int attempt, lastSubId;
 		internal PeerState peerState = PeerState.PeerCreated;
 		internal Room room;
