@@ -167,6 +167,18 @@ public static class Commands
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "car {0} at ({1:F1}, {2:F1}, {3:F1}) heading {4:F0}, speed {5:F1} m/s, boost {6:F1}/{7:F1}",
 				car.name, p.x, p.y, p.z, car.transform.eulerAngles.y, car.GetComponent<Rigidbody>().velocity.magnitude, pc.boostLeft, pc.maxBoost));
 		}
+		if (ShadyDealer.SP)
+		{
+			Vector3 r = ShadyDealer.SP.transform.position;
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "shady dealer {0} at ({1:F1}, {2:F1}, {3:F1})", ShadyDealer.SP.name, r.x, r.y, r.z));
+		}
+		// The event objects in sight: the arrow over the car (where the event's target lies), pickup crates and coins.
+		if (EventManager.SP && EventManager.SP.arrowIndicator && EventManager.SP.arrowIndicator.activeInHierarchy)
+		{
+			Console.WriteLine("event arrow heading " + EventManager.SP.arrowIndicator.transform.eulerAngles.y.ToString("F0", CultureInfo.InvariantCulture));
+		}
+		Places("pickup crates", UnityEngine.Object.FindObjectsOfType<PickupCrate>(), car);
+		Places("coins", UnityEngine.Object.FindObjectsOfType<Coin>(), car);
 		List<string> panels = new List<string>();
 		foreach (UIPanel p in UnityEngine.Object.FindObjectsOfType<UIPanel>())
 		{
@@ -210,6 +222,21 @@ public static class Commands
 			}
 		}
 		foreach (string g in GUI.Record) Console.WriteLine("gui: " + Flat(g));
+	}
+
+	/// <summary>How many there are and where the three nearest the car are.</summary>
+	static void Places(string what, Component[] things, GameObject car)
+	{
+		if (things.Length == 0) return;
+		Vector3 from = car ? car.transform.position : Vector3.zero;
+		Array.Sort(things, (a, b) => (a.transform.position - from).sqrMagnitude.CompareTo((b.transform.position - from).sqrMagnitude));
+		List<string> at = new List<string>();
+		for (int i = 0; i < things.Length && i < 3; i++)
+		{
+			Vector3 p = things[i].transform.position;
+			at.Add(string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", p.x, p.y, p.z));
+		}
+		Console.WriteLine(what + ": " + things.Length + ", nearest at " + string.Join(" ", at));
 	}
 
 	static bool Visible(Behaviour b) { return b && b.enabled && b.gameObject.activeInHierarchy && Drawn(b.transform); }

@@ -16,6 +16,17 @@ public static partial class Scenes
 
 	static void BuildLevel(int level)
 	{
+		EventManager em = LevelCore();
+		Ground(level);
+		em.stuntObjectsRoot = Obj("StuntObjects");
+		em.raceTrackFirstCheckpoints = new[] { RaceTrack(1, 200f), RaceTrack(2, 350f) };
+		ArrowIndicator(em);
+		LevelScripts(level);
+	}
+
+	/// <summary>What every level holds (also the tank battle, scene 8): camera, managers, GameManager with EventManager, the in-game GUI.</summary>
+	static EventManager LevelCore()
+	{
 		MainCamera().gameObject.AddComponent<FollowCamera>();
 		Managers();
 		Add<EffectsManager>("EffectsManager").particleEffects = effectTemplates;
@@ -30,9 +41,12 @@ public static partial class Scenes
 		em.enabled = false;
 
 		InGameGUI(manager);
-		Ground(level);
-		em.stuntObjectsRoot = Obj("StuntObjects");
-		em.raceTrackFirstCheckpoints = new[] { RaceTrack(1, 200f), RaceTrack(2, 350f) };
+		return em;
+	}
+
+	/// <summary>EventManager's arrow, hidden until an event points somewhere; then Unity's empty values for the rest.</summary>
+	static void ArrowIndicator(EventManager em)
+	{
 		em.arrowIndicator = Obj("ArrowIndicator");
 		em.arrowIndicator.AddComponent<ParentObjectTo>();
 		Obj("arrow", em.arrowIndicator.transform).AddComponent<MeshRenderer>();
@@ -41,9 +55,9 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// What the car drives on and runs into: the ground, eight spawn points facing +z, the gaps (as
-	/// many as LevelManager counts for the level, in the air where ramps would throw the car), the
-	/// shady dealer's start and finish, and two death zones: a water strip ahead of the spawn points
+	/// What the car drives on and runs into: the ground, eight spawn points facing +z, two ramps, the
+	/// gaps (as many as LevelManager counts for the level, in the air where ramps throw the car) and a
+	/// simple gap on the ground, the shady dealer's start and finish, and two death zones: a water strip ahead of the spawn points
 	/// and the void under the level.
 	/// </summary>
 	static void Ground(int level)
@@ -55,19 +69,28 @@ public static partial class Scenes
 		}
 
 		int gaps = GameObject.Find("LevelManager").GetComponent<LevelManager>().totalGapsPerLevel[level];
+		// Two ramps across the spawn lanes throw a car through the first two gaps: ahead (`key W 6`) and behind (`key S 3.5`).
+		Ramp(800f, 0f);
+		Ramp(620f, 180f);
 		for (int i = 0; i < gaps; i++)
 		{
-			GapTrigger gap = Box("Gap" + i, new Vector3(600f + 40f * i, 7f, 500f), new Vector3(12f, 8f, 4f), true).AddComponent<GapTrigger>();
+			GapTrigger gap = Box("Gap" + i, i < 2 ? new Vector3(749f, 8f, i == 0 ? 828f : 592f) : new Vector3(600f + 40f * i, 7f, 500f),
+				i < 2 ? new Vector3(130f, 10f, 4f) : new Vector3(12f, 8f, 4f), true).AddComponent<GapTrigger>();
 			gap.gapName = LevelNames[level] + " gap " + (i + 1);
 			gap.gapPoints = 500 + 250 * i;
 			Obj("Plane", gap.transform).AddComponent<MeshRenderer>();
 		}
+		// Where the jump behind lands and rolls out: a gap that pays on the ground too.
+		SimpleGapTrigger simple = Box("SimpleGap", new Vector3(749f, 2f, 535f), new Vector3(130f, 4f, 4f), true).AddComponent<SimpleGapTrigger>();
+		simple.gapName = LevelNames[level] + " touchdown";
+		simple.gapPoints = 250;
 
 		GameObject shady = Obj("ShadyDealer");
-		shady.transform.position = new Vector3(900f, 0f, 600f);
-		ShadyDealerStart start = Box("ShadyDealerStart", shady.transform.position + Vector3.up * 3f, new Vector3(10f, 6f, 10f), true).AddComponent<ShadyDealerStart>();
+		// The dealer waits right of the spawn lanes, clear of the ramps; his race runs 400 east, on the ground, past the race rings' checkpoints.
+		shady.transform.position = new Vector3(870f, 1f, 780f);
+		ShadyDealerStart start = Box("ShadyDealerStart", shady.transform.position, new Vector3(10f, 6f, 10f), true).AddComponent<ShadyDealerStart>();
 		start.transform.parent = shady.transform;
-		ShadyDealerEnd end = Box("ShadyDealerEnd", shady.transform.position + new Vector3(0f, 4f, 400f), new Vector3(20f, 8f, 6f), true).AddComponent<ShadyDealerEnd>();
+		ShadyDealerEnd end = Box("ShadyDealerEnd", shady.transform.position + new Vector3(400f, 0f, 0f), new Vector3(6f, 8f, 20f), true).AddComponent<ShadyDealerEnd>();
 		end.transform.parent = shady.transform;
 		Obj("Plane", start.transform).AddComponent<MeshRenderer>();
 		Obj("Plane", end.transform).AddComponent<MeshRenderer>();
@@ -76,12 +99,20 @@ public static partial class Scenes
 		for (int i = 1; i < 8; i++)
 		{
 			GameObject marker = Obj("marker" + i, path);
-			marker.transform.position = shady.transform.position + Vector3.forward * (50f * i);
+			marker.transform.position = shady.transform.position + Vector3.right * (50f * i);
 			marker.AddComponent<MeshRenderer>();
 		}
 
-		Box("Water", new Vector3(750f, 0f, 1000f), new Vector3(400f, 4f, 30f), true).AddComponent<DeathZone>();
+		Box("Water", new Vector3(750f, 0f, 1000f), new Vector3(300f, 4f, 30f), true).AddComponent<DeathZone>();
 		Box("OutOfLevel", Centre + Vector3.down * 40f, new Vector3(6000f, 10f, 6000f), true).AddComponent<DeathZone>();
+	}
+
+	/// <summary>A 22 long ramp rising 12 degrees toward the heading, its low edge across z; 5 thick, so its high end is a wall.</summary>
+	static void Ramp(float z, float heading)
+	{
+		GameObject ramp = Box("Ramp", Vector3.zero, new Vector3(130f, 5f, 22f), false);
+		ramp.transform.rotation = Quaternion.Euler(-12f, heading, 0f);
+		ramp.transform.position = new Vector3(749f, 0f, z) + ramp.transform.rotation * new Vector3(0f, -2.5f, 11f);
 	}
 
 	static GameObject Box(string name, Vector3 position, Vector3 size, bool trigger)
@@ -137,7 +168,7 @@ public static partial class Scenes
 			"stuntComboScore", "stuntSequenceScore", "garageButton", "nextLevelButton");
 		gui.MultiplierSafeArea = gui.multiplierObject.gameObject;
 		gui.multiplierTexts = new UISprite[5];
-		for (int i = 0; i < 5; i++) gui.multiplierTexts[i] = Add<UISprite>("multiplier" + (i + 1), gui.multiplierObject);
+		for (int i = 0; i < 5; i++) (gui.multiplierTexts[i] = Add<UISprite>("multiplier" + (i + 1), gui.multiplierObject)).spriteName = (i + 1) + "x";
 		Under(gui, gui.multiplierObject, "multiplierX", "multiplierBackground", "multiplierBar", "bulletIcon");
 		Under(gui, gui.nitroObject, "nitroBar", "nitroFire");
 		Under(gui, gui.scoreBoardSafeArea.transform, "carProgressText", "playerLevelText", "carProgressBar", "playerLevelProgressBar", "playerNamesContainer");

@@ -33,6 +33,7 @@ public static partial class Scenes
 
 		LevelSelect(gui);
 		Options(gui);
+		MenuScripts(gui);
 		Shop();
 
 		FreeCreditsGUI free = Add<FreeCreditsGUI>("FreeCreditsGUI");
@@ -95,6 +96,11 @@ public static partial class Scenes
 		gui.achievementEntry = Prefabs.AchievementEntry;
 		gui.leaderboardsEntry = Prefabs.LeaderboardsEntry;
 		Fill(gui);
+		// A tank-battle build has no news van to fetch.
+		gui.disableForTankMode = new[] { gui.getVanButton };
+		gui.cd2_logo.spriteName = "cd2_logo";
+		gui.cd2_christmas_logo.spriteName = "cd2_christmas_logo";
+		gui.cd2_tank_logo.spriteName = "cd2_tank_logo";
 
 		// The ticker labels fade and the tutorial buttons pulse when the code plays them.
 		Off(gui.playerStats1.gameObject.AddComponent<TweenAlpha>(), gui.playerStats2.gameObject.AddComponent<TweenAlpha>(),

@@ -20,7 +20,7 @@ public static partial class Scenes
 		Host.RegisterScene(5, "Forest", Level(2));
 		Host.RegisterScene(6, "Snow", Level(3));
 		Host.RegisterScene(7, "TankGarage", BuildTankGarage);
-		Host.RegisterScene(8, "TankBattles", NotBuiltYet);
+		Host.RegisterScene(8, "TankBattles", BuildTankBattle);
 	}
 
 	static void NotBuiltYet()
@@ -41,7 +41,7 @@ public static partial class Scenes
 		preloader.splashScreenCanvas = canvas;
 		preloader.videoPlayer = Add<VideoPlayer>("videoPlayer", canvas);
 		preloader.fallbackMINEVELTexture = Add<Image>("fallbackMINEVELTexture", canvas);
-		Add<WebCommunication>("WebCommunication");
+		PreloaderScripts(Add<WebCommunication>("WebCommunication"));
 	}
 
 	// ---- Objects every game scene holds ----

@@ -207,7 +207,7 @@ public class LevelTests
 		ToLevel();
 		VehicleStunting stunting = Car.GetComponent<VehicleStunting>();
 		stunting.trickMultiplier = 5f;
-		GameRun.Do("key W 8", "wait 2");
+		GameRun.Do("key W 10", "wait 2");
 		Assert.True(AtSpawnPoint(Car));
 		Assert.InRange(Car.GetComponent<Rigidbody>().velocity.magnitude, 0f, 1f);
 		Assert.Equal(1f, stunting.trickMultiplier);

@@ -67,4 +67,10 @@ public class Event_Stunt : BaseEvent
 		// Increments of 500$ per 1000 points.
 		return ((int)currentScore / 1000) * 500;
 	}
+
+	public override int GetMaxScore()
+	{
+		// Above this the scoreboard shows -0 and SyncScore resets the score to 0.
+		return 1000000;
+	}
 }

@@ -1,13 +1,18 @@
 using UnityEngine;
 
 // Tag event: only finished combos count, handed over by VehicleStunting.EndCombo with their
-// multiplier. The arrow points to the stunt object nearest to the player.
+// multiplier. The arrow points to the stunt object nearest to the player; a level without the
+// stunt objects root has no Tag events, so the event ends at once there.
 public class Event_Tag : Event_Stunt
 {
 	public override void EventStart()
 	{
 		base.EventStart();
 		titleKey = "EVENT_TAG";
+		if (EventManager.SP.stuntObjectsRoot == null)
+		{
+			timeLeft = 0;
+		}
 	}
 
 	protected override void UpdateScore()

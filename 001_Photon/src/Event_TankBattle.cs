@@ -18,8 +18,6 @@ public class Event_TankBattle : BaseEvent
 
 	public override void EventStart()
 	{
-		timeLeft = 180;
-		currentScore = 0;
 		statsCashBegin = PlayerManager.SP.GetCash();
 
 		ExitGames.Client.Photon.Hashtable props = new ExitGames.Client.Photon.Hashtable();
@@ -54,12 +52,13 @@ public class Event_TankBattle : BaseEvent
 		EventGUI.SP.endLevel = PlayerManager.SP.GetPlayerBattleLevelFloat();
 		EventGUI.SP.EnableTankBattleScoreboard(true);
 
-		AudioManager.SP.PlaySound(EventManager.SP.ranking == 1 ? "eventwon" : "event-done");
+		// EventManager.GiveRewards counts a win only for a player with a score.
+		AudioManager.SP.PlaySound(EventManager.SP.ranking == 1 && currentScore > 0 ? "eventwon" : "event-done");
 	}
 
 	public override int GetPlayerReward()
 	{
-		// 500$ for taking part and 250$ a kill.
-		return 500 + 250 * (int)currentScore;
+		// 250$ a kill. Without a kill EventManager gives no reward at all (a score of 0 forfeits).
+		return 250 * (int)currentScore;
 	}
 }

@@ -226,6 +226,7 @@ public class ShadyDealerStart : MonoBehaviour {
             GUIUtils.SP.ShowPopup(Language.Get("SHADY_WON_TITLE", "Game"), Language.Get("SHADY_WON_TEXT", "Game"), Language.Get("CONTINUE", "Game"));
             // The car is unlocked before the parent is destroyed; Destroy takes effect at the end
             // of the frame.
+            LevelManager.SP.CompleteShadyDealer();
             UnlockSpecialCar();
             Destroy(transform.parent.gameObject);
         } else {

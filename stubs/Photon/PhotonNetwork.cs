@@ -23,7 +23,7 @@ public struct PhotonMessageInfo
 
 public class PhotonPlayer
 {
-	internal PhotonPlayer(bool isLocal, int id, string name) { this.isLocal = isLocal; ID = id; this.name = name; }
+	public PhotonPlayer(bool isLocal, int id, string name) { this.isLocal = isLocal; ID = id; this.name = name; }
 	public int ID { get; internal set; }
 	public string UserId { get; internal set; }
 	public string name { get; internal set; }
@@ -372,7 +372,22 @@ public static class PhotonNetwork
 		Hashtable ev = new Hashtable();
 		ev[(byte)0] = view != null ? view.viewID : 0; ev[(byte)2] = (int)(time * 1000); ev[(byte)3] = methodName; ev[(byte)4] = parameters;
 		networkingPeer.CountOutgoing(12 + Protocol.Serialize(ev).Length);
+		DebugLog("LogOutGoingRPCCall", methodName, parameters);
+		DebugLog("LogPUNEventOutgoing", (byte)200);
 		return true;
+	}
+
+	// PUN's send and receive paths report each RPC and its event (code 200) to the game's debug overlay, PhotonDebugRPCs.
+	static MethodInfo[] debugLogs;
+	static void DebugLog(string name, params object[] args)
+	{
+		if (debugLogs == null)
+		{
+			Type t = null;
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies()) t = t ?? a.GetType("PhotonDebugRPCs");
+			debugLogs = t == null ? new MethodInfo[0] : t.GetMethods(BindingFlags.Static | BindingFlags.Public);
+		}
+		foreach (MethodInfo m in debugLogs) if (m.Name == name) m.Invoke(null, args);
 	}
 
 	// Calls the [PunRPC] methods of that name on every component of the view's object.
@@ -380,6 +395,7 @@ public static class PhotonNetwork
 	{
 		if (view == null) return;
 		parameters = parameters ?? new object[0];
+		DebugLog("LogIncomingRPCCall", methodName, parameters);
 		bool found = false;
 		foreach (UnityEngine.MonoBehaviour mb in view.GetComponents<UnityEngine.MonoBehaviour>())
 		{

@@ -74,6 +74,8 @@ namespace UnityEngine
             RunCoroutines(0);
             RunInvokes();
             Each("LateUpdate");
+            // As Unity: what the frame destroyed is gone before rendering, and so before OnGUI.
+            ProcessDestroys();
             GUI.BeginRecord();
             Each("OnGUI");
             GUI.EndRecord();

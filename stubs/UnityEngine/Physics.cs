@@ -236,6 +236,10 @@ namespace UnityEngine
             foreach (var rb in Host.bodies.ToArray()) if (!rb.ueDead && rb.go.activeInHierarchy && !rb.go.IsTemplate) rb.Integrate(dt);
             var cols = Host.colliders.Where(c => c.Active).ToArray();
             var rbs = cols.Select(c => c.attachedRigidbody).ToArray();
+            for (int i = 0; i < cols.Length; i++)
+                if (rbs[i] != null && !rbs[i].isKinematic && !rbs[i].IsSleeping() && cols[i] is BoxCollider box && !box.isTrigger)
+                    for (int j = 0; j < cols.Length; j++)
+                        if (rbs[j] == null && cols[j] is BoxCollider wall && !wall.isTrigger && box.bounds.Intersects(wall.bounds)) Separate(rbs[i], box, wall);
             var bounds = cols.Select(c => c.bounds).ToArray();
             var now = new Dictionary<(int, int), (Collider, Collider, bool)>();
             for (int i = 0; i < cols.Length; i++)
@@ -255,6 +259,32 @@ namespace UnityEngine
             contacts = now;
             foreach (var kv in now) Dispatch(kv.Value, old.ContainsKey(kv.Key) ? "Stay" : "Enter");
             foreach (var kv in old) if (!now.ContainsKey(kv.Key) && kv.Value.a.Active && kv.Value.b.Active) Dispatch(kv.Value, "Exit");
+        }
+        /// <summary>
+        /// A moving body does not sink into a fixed solid box: the corner of its box that went deepest is pushed back out
+        /// through the nearest face, and the body loses its speed into that face.
+        /// </summary>
+        static void Separate(Rigidbody rb, BoxCollider box, BoxCollider wall)
+        {
+            Transform w = wall.transform;
+            Vector3 h = wall.size * 0.5f, sc = w.lossyScale, n = Vector3.zero;
+            float deepest = 0;
+            for (int i = 0; i < 8; i++)
+            {
+                var corner = box.center + Vector3.Scale(box.size * 0.5f, new Vector3((i & 1) * 2 - 1, (i & 2) - 1, (i & 4) / 2 - 1));
+                Vector3 l = w.InverseTransformPoint(box.transform.TransformPoint(corner)) - wall.center, face = Vector3.zero;
+                float d = float.MaxValue;
+                for (int a = 0; a < 3 && d > 0; a++)
+                {
+                    float da = (h[a] - Math.Abs(l[a])) * Math.Abs(sc[a]);
+                    if (da < d) { d = da; face = Vector3.zero; face[a] = l[a] < 0 ? -1 : 1; }
+                }
+                if (d > deepest) { deepest = d; n = (w.rotation * face).normalized; }
+            }
+            if (deepest == 0) return;
+            rb.transform.position += n * deepest;
+            float into = Vector3.Dot(rb.velocity, n);
+            if (into < 0) rb.velocity -= n * into;
         }
         static void Dispatch((Collider a, Collider b, bool trigger) p, string phase)
         {
