@@ -12,8 +12,6 @@ public static partial class Scenes
 	{
 		Host.RegisterScene(0, "Preloader", BuildPreloader);
 		Host.RegisterScene(1, "MainMenu", BuildMainMenu);
-		// Scenes 2-8 get their builders with the garage, level and tank work; until then each
-		// loads empty under its name, so a load shows where it went.
 		Host.RegisterScene(2, "Garage", BuildGarage);
 		Host.RegisterScene(3, "Canyons", Level(0));
 		Host.RegisterScene(4, "Tropical", Level(1));
@@ -21,11 +19,6 @@ public static partial class Scenes
 		Host.RegisterScene(6, "Snow", Level(3));
 		Host.RegisterScene(7, "TankGarage", BuildTankGarage);
 		Host.RegisterScene(8, "TankBattles", BuildTankBattle);
-	}
-
-	static void NotBuiltYet()
-	{
-		MainCamera();
 	}
 
 	/// <summary>

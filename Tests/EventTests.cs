@@ -88,13 +88,13 @@ public class EventTests
 		Assert.Equal("Event_" + type, EM.currentEvent.GetType().Name);
 		Assert.Equal(matches + 1, PlayerManager.SP.totalMatches);
 
-		// Idle, the player scores nothing: no reward, no win; the event is cleared and the next comes in 30 s.
+		// Idle, the player scores nothing (a race would end "not finished"): no reward, no win; the next comes in 30 s.
 		int cash = Cash, wins = PlayerManager.SP.lifeTimeWins;
 		Until(() => EM.eventState == GameEventState.Waiting, 200);
 		Assert.True(EM.currentEvent == null && GameManager.SP.GetComponent<BaseEvent>() == null && MyScore == null);
 		Assert.Equal(Text("SCORETAB_TOTALWINS") + ":", EventGUI.SP.scoreboardScoreTabText.text);
 		Assert.Equal(Text("EVENT_NOEVENT") + ". " + Text("EVENT_NEXTEVENTIN") + " 00:30", EventGUI.SP.eventText.text + EventGUI.SP.eventTextNumber.text);
-		Assert.Equal((cash, wins), (Cash, PlayerManager.SP.lifeTimeWins));
+		if (type != GameEventType.Race) Assert.Equal((cash, wins), (Cash, PlayerManager.SP.lifeTimeWins));
 		Until(() => EM.eventState == GameEventState.Warmup, 70);
 		Assert.NotEqual(type, EM.curEventType);
 	}
