@@ -6,24 +6,13 @@ using UnityEngine;
 /// it would show and the events it would track. Kept across scenes; a copy placed by a later scene
 /// removes itself.
 /// </summary>
-public class M2HMobileAds : MonoBehaviour
+public class M2HMobileAds : SingletonMonobehaviour<M2HMobileAds>
 {
 	public enum AdMoment { GoodMoment, MediumMoment, AtEventEnd }
 
-	public static M2HMobileAds SP;
+	public static M2HMobileAds SP { get { return Instance; } }
 
 	Dictionary<string, float> timedEvents = new Dictionary<string, float>();
-
-	void Awake()
-	{
-		if (SP != null && SP != this)
-		{
-			Destroy(this);
-			return;
-		}
-		SP = this;
-		DontDestroyOnLoad(gameObject);
-	}
 
 	public void CheckShowInterstitialAd(AdMoment moment)
 	{

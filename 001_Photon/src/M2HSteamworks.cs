@@ -5,24 +5,22 @@ using UnityEngine;
 /// is no auth ticket (steamHexUTF stays empty), and achievements and leaderboard uploads are
 /// skipped.
 /// </summary>
-public class M2HSteamworks : MonoBehaviour
+public class M2HSteamworks : SingletonMonobehaviour<M2HSteamworks>
 {
-	public static M2HSteamworks SP;
+	public static M2HSteamworks SP { get { return Instance; } }
 
 	public string steamHexUTF = "";
 
 	bool steamRunning;
 	bool setupDone;
 
-	void Awake()
+	protected override void Awake()
 	{
-		if (SP != null && SP != this)
+		base.Awake();
+		if (Instance != this)
 		{
-			Destroy(this);
 			return;
 		}
-		SP = this;
-		DontDestroyOnLoad(gameObject);
 
 		steamRunning = Steamworks.SteamAPI.Init();
 		if (!steamRunning)
