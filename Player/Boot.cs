@@ -39,8 +39,9 @@ public static class Boot
 
 	/// <summary>
 	/// The game's static fields as a fresh launch has them, so a second Setup in one process starts
-	/// like a new run: the first Setup records them, later ones put back a fresh copy (arrays copied,
-	/// collections and modules new). A static constructor's own reads are not repeated.
+	/// like a new run: the first Setup records them, later ones put back a fresh copy (arrays and
+	/// collections copied with their launch contents, modules new). A static constructor's own reads
+	/// are not repeated.
 	/// </summary>
 	static void ResetStatics()
 	{
