@@ -60,7 +60,7 @@ public class GarageTests
 		Assert.Equal(210000, PM.GetCash());
 		Assert.True(PM.cars[0].unlocked);
 		Assert.Equal("210,000", Gui.cashText.text);
-		Assert.Equal(Color.white, Paint().color);
+		Assert.Equal(PM.allColors[PM.color1], Paint().color);
 		GameRun.Do("quit");
 		GameRun.ToMainMenu(prefs: prefs);
 		Assert.True(PM.cars[0].unlocked);
@@ -159,6 +159,26 @@ public class GarageTests
 		GameRun.ToMainMenu(prefs: prefs);
 		Assert.Equal(1, PM.camo);
 		Assert.Equal(0, PM.color1);
+	}
+
+	[Fact]
+	public void EveryVehicleThatAppearsWearsTheProfilesPaint()
+	{
+		Boot.Setup("LinuxPlayer", GameRun.NewPrefsFile());
+		foreach (string key in new[] { "firstStartup", "finishedTutorial", "car0unlocked", "car1unlocked", "camo" }) PlayerPrefs.SetInt(key, 1);
+		PlayerPrefs.SetInt("color1", 2);
+		PlayerPrefs.SetInt("color2", 5);
+		Boot.Start();
+		GameRun.Do("wait 15");
+		foreach (string step in new[] { "wait 0", "press OnPress_Garage|wait 2", "press OnPress_NextCar", "press OnPress_SelectCar|wait 2|press OnPress_Play|press OnPress_PlayLevel|wait 3" })
+		{
+			GameRun.Do(step.Split('|'));
+			Material paint = GameRun.Scene == 3 ? GameManager.SP.GetPlayer().GetComponentInChildren<MeshRenderer>().sharedMaterial : Paint();
+			Assert.Equal(Color.yellow, paint.color);
+			Assert.Equal(Color.blue, paint.GetColor("_Color2"));
+			Assert.Equal("camo_desert", paint.GetTexture("_Camo").name);
+		}
+		Assert.Equal(3, GameRun.Scene);
 	}
 
 	[Fact]

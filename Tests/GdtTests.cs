@@ -21,7 +21,7 @@ public class GdtTests
 	static string TempData()
 	{
 		Boot.Setup("LinuxPlayer", GameRun.NewPrefsFile());
-		return Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+		return Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "data-" + Guid.NewGuid().ToString("N"));
 	}
 
 	static void Run(IEnumerator e) { while (e.MoveNext()) { } }

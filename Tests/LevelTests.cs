@@ -162,12 +162,17 @@ public class LevelTests
 	public void TheGarageButtonFadesToTheGarageAndTheShopOpensWhereThereIsOne()
 	{
 		GameRun.ToMainMenu("Android");
-		GameRun.Do("press OnPress_Play", "press OnPress_PlayLevel", "wait 23", "key Escape", "press OnPress_Shop");
+		int cash = PlayerManager.SP.GetCash();
+		GameRun.Do("press OnPress_Play", "press OnPress_PlayLevel", "wait 23", "key S 3.5", "wait 8");
+		int earned = PlayerManager.SP.GetCash();
+		Assert.True(earned > cash);
+		GameRun.Do("key Escape", "press OnPress_Shop");
 		Assert.True(ShopGUI.SP.mainPanel.gameObject.activeSelf);
 		GameRun.Do("press OnPress_OpenGarage");
 		Assert.True(GameGUI.SP.fadeOutGarage.gameObject.activeSelf);
 		GameRun.Do("wait 1");
 		Assert.Equal(2, GameRun.Scene);
+		Assert.Equal(earned.ToString("N0"), GarageGUI.SP.cashText.text);
 	}
 
 	[Fact]
@@ -193,12 +198,14 @@ public class LevelTests
 
 		Assert.False(GameGUI.SP.nextLevelButton.gameObject.activeSelf);
 		LevelManager.SP.gapsHitPerLevel[0] = LevelManager.SP.totalGapsPerLevel[0];
+		PlayerPrefs.SetInt("gapsHitInLevel0", LevelManager.SP.totalGapsPerLevel[0]);
 		LevelManager.SP.eventsWon[0] = 1;
 		LevelManager.SP.AddScore(50000);
 		Assert.True(GameGUI.SP.nextLevelButton.gameObject.activeSelf);
 		GameRun.Do("press OnPress_OpenNextLevel", "wait 1");
 		Assert.Equal(4, GameRun.Scene);
 		Assert.Equal(1, LevelManager.SP.currentLevel);
+		Assert.True(LevelManager.SP.CanPlayLevel(1));
 	}
 
 	[Fact]

@@ -64,15 +64,18 @@ public class MainMenuTests
 		Assert.False(GUIUtils.SP.popupRoot.activeSelf);
 		Assert.Equal(Today, PlayerPrefs.GetInt("lastDay"));
 		GameRun.Do("quit");
-		Boot("LinuxPlayer", prefs, ("cash", 1000));
-		Assert.Equal(1000, PM.GetCash());
+		Boot("LinuxPlayer", prefs);
+		Assert.Equal(1500, PM.GetCash());
 		Assert.False(GUIUtils.SP.popupRoot.activeSelf);
 	}
 
 	[Fact]
 	public void AClockSetBackZeroesTheCashExceptOnSteamOrAfterAPayment()
 	{
-		Boot("Android", null, ("lastDay", Today + 3), ("cash", 1000));
+		string zeroed = Boot("Android", null, ("lastDay", Today + 3), ("cash", 1000));
+		Assert.Equal(0, PM.GetCash());
+		GameRun.Do("quit");
+		Boot("Android", zeroed);
 		Assert.Equal(0, PM.GetCash());
 		Boot("LinuxPlayer", null, ("lastDay", Today + 3), ("cash", 1000));
 		Assert.Equal(1000, PM.GetCash());

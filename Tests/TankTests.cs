@@ -47,6 +47,26 @@ public class TankTests
 	}
 
 	[Fact]
+	public void TheBattleSpawnsTheTankChosenInTheGarageAndNeverALockedOne()
+	{
+		// A profile whose car is the owned car 2: the tank garage starts with that index as its fallback.
+		Boot.Setup("LinuxPlayer", GameRun.NewPrefsFile());
+		PlayerPrefs.SetInt("firstStartup", 1);
+		PlayerPrefs.SetInt("car2unlocked", 1);
+		PlayerPrefs.SetInt("selectedCar", 2);
+		Boot.Start();
+		GameRun.Do("wait 15");
+		GameRun.Do(PlayTankBattles.Split('|'));
+		GameRun.Do("press OnPress_NextCar", "press OnPress_NextCar", "press OnPress_SelectCar", "wait 5");
+		Assert.Equal("tank_scout(Clone)", Tank.name);
+		GameRun.Do("press OnPress_QuitGame", "wait 3");
+		GameRun.Do(PlayTankBattles.Split('|'));
+		// Light bought (and saved), then Scout chosen.
+		GameRun.Do("press OnPress_NextCar", "press OnPress_Unlock", "press OnPress_PrevCar", "press OnPress_SelectCar", "wait 5");
+		Assert.Equal("tank_scout(Clone)", Tank.name);
+	}
+
+	[Fact]
 	public void TheBattleRunsInItsAreaEndsOnTimePaysTheKillsAndShowsTheTankBoard()
 	{
 		ToBattle();

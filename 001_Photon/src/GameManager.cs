@@ -504,12 +504,14 @@ public class GameManager : Photon.MonoBehaviour
 		if(PhotonNetwork.connected){
 			PhotonNetwork.Disconnect();
 		}
+		PlayerManager.SP.SaveInfo(false);
 		yield return new WaitForSeconds(0.2f);
 		// Loads the next scene in build order.
 		UnityEngine.SceneManagement.SceneManager.LoadScene (UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex + 1);
 	}
 
 	void GoGarage () {
+		PlayerManager.SP.SaveInfo(false);
 		GUIUtils.EnableLoadingWheel ();
 		UnityEngine.SceneManagement.SceneManager.LoadScene(2);
 	}

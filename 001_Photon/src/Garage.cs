@@ -258,6 +258,8 @@ public class Garage : MonoBehaviour
 	{
 		Debug.Log("PlayLevel ");
 		int chosenLevel = 8;
+		CheckCanPlaySelectedCar();
+		PlayerManager.SP.SaveInfo(false);
 		
 		StartCoroutine(DoPlayLevel(chosenLevel));
 	}
@@ -359,11 +361,12 @@ public class Garage : MonoBehaviour
 			if (!PlayerManager.SP.tankUnlocked[PlayerManager.SP.selectedTank])
 			{
 				// origSelectedCar may hold a car index here, since Start takes it from
-				// selectedCar. Anything outside 0..numTanks-1 falls back to tank 0.
+				// selectedCar. Anything outside 0..numTanks-1, or a locked tank, falls back to tank 0.
 				PlayerManager.SP.selectedTank = origSelectedCar;
 				
 				if (PlayerManager.SP.selectedTank < 0 || 
-				    PlayerManager.SP.selectedTank >= PlayerManager.SP.numTanks)
+				    PlayerManager.SP.selectedTank >= PlayerManager.SP.numTanks ||
+				    !PlayerManager.SP.tankUnlocked[PlayerManager.SP.selectedTank])
 					PlayerManager.SP.selectedTank = 0;
 			}
 		}

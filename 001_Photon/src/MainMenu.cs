@@ -995,11 +995,13 @@ public class MainMenu : MonoBehaviour
             //cheated!! cheated!! kick him out!!
             if(!M2HIAP.hasBoughtAdRemove && !GameUtils.IsSteam()) {
                 PlayerManager.SP.GiveCash(-PlayerManager.SP.GetCash());
+                PlayerManager.SP.SaveInfo(false);
             }
         }
         else if(last != today)
         {
             PlayerManager.SP.GiveCash(reward, true);
+            PlayerManager.SP.SaveInfo(false);
 
             // Popup shown one second later.
             Invoke("DoWelcomePopup", 1);

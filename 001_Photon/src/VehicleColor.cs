@@ -2,10 +2,15 @@ using UnityEngine;
 
 /// <summary>
 /// Paints the body with the player's two colours and camo (PlayerManager color1, color2, camo).
-/// Wheels keep their own look.
+/// Wheels keep their own look. A vehicle is painted when it appears.
 /// </summary>
 public class VehicleColor : MonoBehaviour
 {
+	void Awake()
+	{
+		UpdateColors();
+	}
+
 	public void UpdateColors()
 	{
 		PlayerManager pm = PlayerManager.SP;

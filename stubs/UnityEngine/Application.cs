@@ -48,7 +48,7 @@ namespace UnityEngine
         static string dataDir;
         public static string persistentDataPath
         {
-            get => dataDir ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), productName);
+            get => Directory.CreateDirectory(dataDir ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), productName)).FullName;
             set => dataDir = value;
         }
         public static bool runInBackground { get; set; }
