@@ -207,7 +207,10 @@ public static class Commands
 		}
 		foreach (UISprite s in UnityEngine.Object.FindObjectsOfType<UISprite>())
 		{
-			if (Visible(s) && (s.spriteName != "" || s.color != Color.white)) Print(s, "sprite " + s.spriteName + " " + s.color);
+			if (Visible(s) && (s.spriteName != "" || s.color != Color.white))
+			{
+				Print(s, "sprite " + s.spriteName + " " + s.color + (s is UIFilledSprite f ? " fill " + f.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) : ""));
+			}
 		}
 		// Each vehicle's paint, as its body (the renderers that are not wheels) shows it.
 		foreach (VehicleColor v in UnityEngine.Object.FindObjectsOfType<VehicleColor>())

@@ -92,8 +92,8 @@ public static class Prefabs
 	/// <summary>
 	/// A car or tank as GameUtils.SpawnVehicle and the game reach it: body (Rigidbody, BoxCollider),
 	/// VehiclePhysics with its tuning classes, four Wheel children, stunting, control, sound,
-	/// graphics, stats, colour, network sync; tanks add TankStatsModifier and two Shooters. Stats
-	/// (1-10, as the garage shows them) rise with the index.
+	/// graphics, stats, colour, network sync; tanks add TankStatsModifier and a turret with the gun
+	/// (a Shooter). Stats (1-10, as the garage shows them) rise with the index.
 	/// </summary>
 	static GameObject Vehicle(string name, int index, bool tank)
 	{
@@ -138,7 +138,6 @@ public static class Prefabs
 			t.firePower = Mathf.Clamp(4 + index, 1, 10);
 			Transform turret = Scenes.Obj("turret", go.transform).transform;
 			Scenes.Add<Shooter>("cannon", turret);
-			Scenes.Add<Shooter>("machinegun", turret);
 		}
 		foreach (Component c in go.GetComponentsInChildren<Component>()) Scenes.Defaults(c);
 		Scenes.TuneVehicle(go, stats);

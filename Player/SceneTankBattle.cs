@@ -7,7 +7,8 @@ public static partial class Scenes
 	/// The battle map: five areas LEVEL_1 ... LEVEL_5 (GameManager finds them by name in tank mode),
 	/// each a ground plate with four spawn points of its area (0-4, as GameManager.GetNewLevelArea
 	/// picks them) facing its middle, and the void under them, which respawns a tank that drives off.
-	/// No stunt objects or race tracks: tank mode runs only tank battles.
+	/// No stunt objects or race tracks: tank mode runs only tank battles. The multiplier widgets are
+	/// the gun's: the reload bar, the bullet icon and the rapid fire mark (background and x).
 	/// </summary>
 	static void BuildTankBattle()
 	{
@@ -29,5 +30,10 @@ public static partial class Scenes
 		}
 		Box("OutOfLevel", Centre + Vector3.down * 40f, new Vector3(6000f, 10f, 6000f), true).AddComponent<DeathZone>();
 		ArrowIndicator(em);
+		GameGUI gui = GameObject.Find("GameGUI").GetComponent<GameGUI>();
+		gui.multiplierBar.spriteName = "reload_bar";
+		gui.bulletIcon.spriteName = "bullet";
+		gui.multiplierBackground.spriteName = "rapidfire_background";
+		gui.multiplierX.spriteName = "rapidfire_x";
 	}
 }

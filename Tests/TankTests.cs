@@ -86,7 +86,7 @@ public class TankTests
 		Until(() => landed().Length >= 5, 100f);
 		PlayerController pc = Tank.GetComponent<PlayerController>();
 		Shooter[] guns = Tank.GetComponentsInChildren<Shooter>();
-		Assert.Equal(2, guns.Length);
+		Assert.Single(guns);
 		// Crates land near the tank, some close together: driving onto one may take its neighbours too.
 		var types = landed().ToDictionary(c => c, c => c.balloon.material.color == c.rapidFireColor ? 1 : c.balloon.material.color == c.nitroColor ? 2 : 0);
 		bool[] seen = new bool[3];
@@ -107,6 +107,36 @@ public class TankTests
 			Assert.Equal(taken.Contains(2), pc.boostLeft == pc.maxBoost);
 		}
 		Assert.All(seen, Assert.True);
+	}
+
+	[Fact]
+	public void TheGunFiresOnTheLeftButtonOncePerReloadFasterWithRapidFireAndCountsAHitOnAVehicleInFront()
+	{
+		ToBattle();
+		GameGUI gui = GameGUI.SP;
+		// The scout's fireRate 3: a shot each 1/3 s, each 1/6 s with rapid fire.
+		GameRun.Do("key Mouse0", "wait 0.2", "key Mouse0");
+		Assert.Equal(1, PM.totalShots);
+		Assert.False(gui.bulletIcon.enabled);
+		Assert.InRange(gui.multiplierBar.fillAmount, 0.5f, 0.9f);
+		GameRun.Do("wait 0.2");
+		Assert.True(gui.bulletIcon.enabled);
+		Assert.False(gui.multiplierX.enabled);
+
+		Tank.GetComponentInChildren<Shooter>().fastFirePowerupTime = 10f;
+		GameRun.Do("key Mouse0", "wait 0.2", "key Mouse0");
+		Assert.Equal(3, PM.totalShots);
+		Assert.True(gui.multiplierX.enabled);
+		Assert.Equal(0, PM.totalHits);
+
+		Transform front = new GameObject("front").transform;
+		front.position = Tank.transform.position + Tank.transform.forward * 10f;
+		GameUtils.SpawnVehicle(1, front);
+		GameRun.Do("wait 0.2", "key Mouse0");
+		Assert.Equal(1, PM.totalHits);
+		GameRun.Do("press OnPress_QuitGame", "wait 3");
+		Assert.Equal(4, PlayerPrefs.GetInt("totalShots"));
+		Assert.Equal(1, PlayerPrefs.GetInt("totalHits"));
 	}
 
 	[Fact]
