@@ -17,8 +17,8 @@ public static partial class Scenes
 	static void BuildLevel(int level)
 	{
 		EventManager em = LevelCore();
-		Ground(level);
 		em.stuntObjectsRoot = Obj("StuntObjects");
+		Ground(level, em.stuntObjectsRoot.transform);
 		em.raceTrackFirstCheckpoints = new[] { RaceTrack(1, 200f), RaceTrack(2, 350f) };
 		ArrowIndicator(em);
 		LevelScripts(level);
@@ -55,12 +55,12 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// What the car drives on and runs into: the ground, eight spawn points facing +z, two ramps, the
+	/// What the car drives on and runs into: the ground, eight spawn points facing +z, two ramps (the stunt objects), the
 	/// gaps (as many as LevelManager counts for the level, in the air where ramps throw the car) and a
 	/// simple gap on the ground, the shady dealer's start and finish, and two death zones: a water strip ahead of the spawn points
 	/// and the void under the level.
 	/// </summary>
-	static void Ground(int level)
+	static void Ground(int level, Transform stuntObjects)
 	{
 		Box("Ground", Centre + Vector3.down * 0.5f, new Vector3(2000f, 1f, 2000f), false);
 		for (int i = 0; i < 8; i++)
@@ -70,8 +70,8 @@ public static partial class Scenes
 
 		int gaps = GameObject.Find("LevelManager").GetComponent<LevelManager>().totalGapsPerLevel[level];
 		// Two ramps across the spawn lanes throw a car through the first two gaps: ahead (`key W 6`) and behind (`key S 3.5`).
-		Ramp(800f, 0f);
-		Ramp(620f, 180f);
+		Ramp(800f, 0f, stuntObjects);
+		Ramp(620f, 180f, stuntObjects);
 		for (int i = 0; i < gaps; i++)
 		{
 			GapTrigger gap = Box("Gap" + i, i < 2 ? new Vector3(749f, 8f, i == 0 ? 828f : 592f) : new Vector3(600f + 40f * i, 7f, 500f),
@@ -108,9 +108,10 @@ public static partial class Scenes
 	}
 
 	/// <summary>A 22 long ramp rising 12 degrees toward the heading, its low edge across z; 5 thick, so its high end is a wall.</summary>
-	static void Ramp(float z, float heading)
+	static void Ramp(float z, float heading, Transform stuntObjects)
 	{
 		GameObject ramp = Box("Ramp", Vector3.zero, new Vector3(130f, 5f, 22f), false);
+		ramp.transform.parent = stuntObjects;
 		ramp.transform.rotation = Quaternion.Euler(-12f, heading, 0f);
 		ramp.transform.position = new Vector3(749f, 0f, z) + ramp.transform.rotation * new Vector3(0f, -2.5f, 11f);
 	}

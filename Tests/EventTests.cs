@@ -15,7 +15,7 @@ public class EventTests
 	static T[] All<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>(); }
 
 	/// <summary>Into the first level with a fixed random sequence; with wait 23 the offline room is there.</summary>
-	static void ToLevel(float wait = 23f)
+	internal static void ToLevel(float wait = 23f)
 	{
 		GameRun.ToMainMenu();
 		Random.InitState(7);
@@ -30,7 +30,7 @@ public class EventTests
 
 	static void Announce(GameEventType type, float warmup) { Rpc("SetNextEvent", PhotonNetwork.time + warmup, (int)type); }
 
-	static T Play<T>(GameEventType type) where T : BaseEvent
+	internal static T Play<T>(GameEventType type) where T : BaseEvent
 	{
 		Announce(type, 1f);
 		GameRun.Do("wait 1.1");

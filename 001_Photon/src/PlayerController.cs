@@ -3,12 +3,23 @@ using UnityEngine;
 /// <summary>
 /// Turns the player's input actions (through RewiredCD3) into the car's VehiclePhysics input while
 /// control is allowed. Boost drains boostLeft (seconds) and refills slowly while not boosting.
+/// The local player's car earns its upgrade XP and counts the player's driving stats.
 /// </summary>
 public class PlayerController : MonoBehaviour
 {
 	public float maxBoost = 5f;
 	public float boostLeft = 5f;
 	public float boostRefillPerSecond = 0.25f;
+	/// <summary>
+	/// Upgrade XP per second of full throttle, of speed near the top speed, of full steering at
+	/// speed and of boosting: a stat's first level (PlayerManager.XPPerLevel) takes 40 s of what
+	/// feeds it, a few minutes of driving for all four.
+	/// </summary>
+	public float xpPerSecond = 12f;
+	/// <summary>
+	/// A hit that takes more than this speed (m/s) from the car counts as a crash.
+	/// </summary>
+	public float crashSpeed = 12f;
 
 	[System.NonSerialized]
 	public bool disableBoost = false;
@@ -90,7 +101,71 @@ public class PlayerController : MonoBehaviour
 
 		if (PlayerManager.SP != null)
 		{
-			PlayerManager.SP.totalDistance += GetComponent<Rigidbody>().velocity.magnitude * Time.deltaTime;
+			float distance = GetComponent<Rigidbody>().velocity.magnitude * Time.deltaTime;
+			PlayerManager.SP.totalDistance += distance;
+			LevelManager.SP.AddStatDistanceDriven(distance / 1000f);
+		}
+
+		if (IsLocalCar() && !GameUtils.IsInTankMode() && physics.chassis.onGround)
+		{
+			GiveCarXP(input, boosting);
+		}
+	}
+
+	bool IsLocalCar()
+	{
+		return GameManager.SP != null && GameManager.SP.GetPlayer() == gameObject && PlayerManager.SP != null;
+	}
+
+	/// <summary>
+	/// XP for the selected car: throttle feeds acceleration, speed near the top speed (where
+	/// thrust meets friction) top speed, steering at speed handling, boosting boost. Doubled by an
+	/// XP boost and multiplied by the online XP boost, as GiveCash treats cash.
+	/// </summary>
+	void GiveCarXP(VehicleInput input, bool boosting)
+	{
+		float xp = xpPerSecond * Time.deltaTime;
+		if (M2HIAP.IsXPBoostActive())
+		{
+			xp *= 2;
+		}
+		xp *= PlayerManager.SP.GetGDTXPBoost();
+
+		CarInfo info = PlayerManager.SP.GetCarInfo();
+		Chassis chassis = physics.chassis;
+		float speed = GetComponent<Rigidbody>().velocity.magnitude;
+		info.accelCounter += xp * Mathf.Max(0, input.thrustInput);
+		if (speed > 0.9f * chassis.thrustForce / (chassis.airFriction + chassis.forwardFriction))
+		{
+			info.topSpeedCounter += xp;
+		}
+		if (speed > physics.steering.speedToStartReducingMaxTurnSpeed)
+		{
+			info.handlingCounter += xp * Mathf.Abs(input.steeringInput);
+		}
+		if (boosting)
+		{
+			info.boostCounter += xp;
+		}
+	}
+
+	/// <summary>
+	/// A hard hit of the local player's car counts a crash; touching another vehicle tells the
+	/// event (King of the crown takes the crown from its holder).
+	/// </summary>
+	void OnCollisionEnter(Collision collision)
+	{
+		if (!IsLocalCar())
+		{
+			return;
+		}
+		if (collision.impulse.magnitude / GetComponent<Rigidbody>().mass > crashSpeed)
+		{
+			PlayerManager.SP.totalCrashes++;
+		}
+		if (collision.gameObject.GetComponent<VehiclePhysics>() != null)
+		{
+			EventManager.SP.SendMessage("VehicleCollision", collision.gameObject, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

@@ -84,6 +84,7 @@ public class VehicleSound : MonoBehaviour
 		if (GameManager.SP != null && GameManager.SP.GetPlayer() == gameObject && PlayerManager.SP != null)
 		{
 			PlayerManager.SP.totalHorns++;
+			Achievements.SP.CheckAchievement(Achievement.HONK_100_TIMES, PlayerManager.SP.totalHorns >= 100);
 		}
 	}
 

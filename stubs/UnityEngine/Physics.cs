@@ -193,6 +193,8 @@ namespace UnityEngine
         public GameObject gameObject => collider?.gameObject;
         public Transform transform => collider?.transform;
         public Vector3 relativeVelocity { get; internal set; }
+        /// <summary>The momentum the step's push-out of a fixed solid took from the body (zero for two bodies, which pass through).</summary>
+        public Vector3 impulse { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
         public int contactCount => contacts.Length;
         public ContactPoint GetContact(int index) => contacts[index];
@@ -203,6 +205,7 @@ namespace UnityEngine
         public const int IgnoreRaycastLayer = 1 << 2, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = ~0;
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         static Dictionary<(int, int), (Collider a, Collider b, bool trigger)> contacts = new Dictionary<(int, int), (Collider, Collider, bool)>();
+        static Dictionary<(int, int), Vector3> impulses = new Dictionary<(int, int), Vector3>();
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Raycast(origin, direction, out _, maxDistance, layerMask);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
@@ -236,6 +239,7 @@ namespace UnityEngine
             foreach (var rb in Host.bodies.ToArray()) if (!rb.ueDead && rb.go.activeInHierarchy && !rb.go.IsTemplate) rb.Integrate(dt);
             var cols = Host.colliders.Where(c => c.Active).ToArray();
             var rbs = cols.Select(c => c.attachedRigidbody).ToArray();
+            impulses.Clear();
             for (int i = 0; i < cols.Length; i++)
                 if (rbs[i] != null && !rbs[i].isKinematic && !rbs[i].IsSleeping() && cols[i] is BoxCollider box && !box.isTrigger)
                     for (int j = 0; j < cols.Length; j++)
@@ -252,6 +256,8 @@ namespace UnityEngine
                     bool trig = cols[i].isTrigger || cols[j].isTrigger;
                     if (!trig && rbs[i].isKinematic && (rbs[j] == null || rbs[j].isKinematic)) continue;
                     int a = cols[i].ueId, b = cols[j].ueId;
+                    // A box against a fixed box touches only where the step had to push it out.
+                    if (!trig && rbs[j] == null && cols[i] is BoxCollider && cols[j] is BoxCollider && !impulses.ContainsKey(Key(cols[i], cols[j]))) continue;
                     now[(Math.Min(a, b), Math.Max(a, b))] = (cols[i], cols[j], trig);
                 }
             }
@@ -285,7 +291,9 @@ namespace UnityEngine
             rb.transform.position += n * deepest;
             float into = Vector3.Dot(rb.velocity, n);
             if (into < 0) rb.velocity -= n * into;
+            impulses[Key(box, wall)] = -n * Math.Min(into, 0) * rb.mass;
         }
+        static (int, int) Key(Collider a, Collider b) => (Math.Min(a.ueId, b.ueId), Math.Max(a.ueId, b.ueId));
         static void Dispatch((Collider a, Collider b, bool trigger) p, string phase)
         {
             if (p.trigger) { Notify(p.a, "OnTrigger" + phase, p.b); Notify(p.b, "OnTrigger" + phase, p.a); }
@@ -308,10 +316,10 @@ namespace UnityEngine
             var point = new ContactPoint { point = (mn + mx) * 0.5f, normal = n, thisCollider = self, otherCollider = other, separation = -depth[axis] };
             return new Collision
             {
-                collider = other, rigidbody = ro, contacts = new[] { point },
+                collider = other, rigidbody = ro, contacts = new[] { point }, impulse = impulses.TryGetValue(Key(self, other), out var j) ? j : Vector3.zero,
                 relativeVelocity = (rs != null ? rs.velocity : Vector3.zero) - (ro != null ? ro.velocity : Vector3.zero)
             };
         }
-        internal static void Reset() { contacts.Clear(); gravity = new Vector3(0, -9.81f, 0); }
+        internal static void Reset() { contacts.Clear(); impulses.Clear(); gravity = new Vector3(0, -9.81f, 0); }
     }
 }
