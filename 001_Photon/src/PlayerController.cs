@@ -99,16 +99,17 @@ public class PlayerController : MonoBehaviour
 			vehicleSound.DoHorn();
 		}
 
+		float speed = GetComponent<Rigidbody>().velocity.magnitude;
 		if (PlayerManager.SP != null)
 		{
-			float distance = GetComponent<Rigidbody>().velocity.magnitude * Time.deltaTime;
+			float distance = speed * Time.deltaTime;
 			PlayerManager.SP.totalDistance += distance;
 			LevelManager.SP.AddStatDistanceDriven(distance / 1000f);
 		}
 
 		if (IsLocalCar() && !GameUtils.IsInTankMode() && physics.chassis.onGround)
 		{
-			GiveCarXP(input, boosting);
+			GiveCarXP(input, boosting, speed);
 		}
 	}
 
@@ -122,7 +123,7 @@ public class PlayerController : MonoBehaviour
 	/// thrust meets friction) top speed, steering at speed handling, boosting boost. Doubled by an
 	/// XP boost and multiplied by the online XP boost, as GiveCash treats cash.
 	/// </summary>
-	void GiveCarXP(VehicleInput input, bool boosting)
+	void GiveCarXP(VehicleInput input, bool boosting, float speed)
 	{
 		float xp = xpPerSecond * Time.deltaTime;
 		if (M2HIAP.IsXPBoostActive())
@@ -133,7 +134,6 @@ public class PlayerController : MonoBehaviour
 
 		CarInfo info = PlayerManager.SP.GetCarInfo();
 		Chassis chassis = physics.chassis;
-		float speed = GetComponent<Rigidbody>().velocity.magnitude;
 		info.accelCounter += xp * Mathf.Max(0, input.thrustInput);
 		if (speed > 0.9f * chassis.thrustForce / (chassis.airFriction + chassis.forwardFriction))
 		{

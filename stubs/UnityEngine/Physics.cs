@@ -255,10 +255,10 @@ namespace UnityEngine
                     if (!bounds[i].Intersects(bounds[j]) || (cols[i].isTrigger && cols[j].isTrigger)) continue;
                     bool trig = cols[i].isTrigger || cols[j].isTrigger;
                     if (!trig && rbs[i].isKinematic && (rbs[j] == null || rbs[j].isKinematic)) continue;
-                    int a = cols[i].ueId, b = cols[j].ueId;
+                    var key = Key(cols[i], cols[j]);
                     // A box against a fixed box touches only where the step had to push it out.
-                    if (!trig && rbs[j] == null && cols[i] is BoxCollider && cols[j] is BoxCollider && !impulses.ContainsKey(Key(cols[i], cols[j]))) continue;
-                    now[(Math.Min(a, b), Math.Max(a, b))] = (cols[i], cols[j], trig);
+                    if (!trig && rbs[j] == null && cols[i] is BoxCollider && cols[j] is BoxCollider && !impulses.ContainsKey(key)) continue;
+                    now[key] = (cols[i], cols[j], trig);
                 }
             }
             var old = contacts;
