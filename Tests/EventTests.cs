@@ -231,6 +231,13 @@ public class EventTests
 		Assert.Equal((60f - king.currentScore).ToString("N2"), EventGUI.SP.eventTextNumber.text);
 		Assert.StartsWith("[ff4500]", EventGUI.SP.scoreboardPlayers.text);
 
+		// A holder who leaves within two seconds of taking the bomb: the master passes it to a player still here.
+		PhotonPlayer ann = new PhotonPlayer(false, 0, "Ann");
+		king.photonView.RPC("NewTarget", PhotonNetwork.player, ann);
+		Assert.Same(ann, king.currentTarget);
+		king.SendMessage("OnPhotonPlayerDisconnected", ann);
+		Assert.Same(PhotonNetwork.player, king.currentTarget);
+
 		// Into the water: the holder respawns and passes the bomb on (alone, to himself), keeping his seconds.
 		float held = king.currentScore;
 		MoveCarTo(GameObject.Find("Water").transform.position);
@@ -343,7 +350,7 @@ public class EventTests
 	}
 
 	/// <summary>A bot's car as the ranking counts it: tagged Player, with an AIPlayer standing for it.</summary>
-	static PhotonPlayer Bot(string name, object score)
+	internal static PhotonPlayer Bot(string name, object score)
 	{
 		GameObject car = new GameObject(name) { tag = "Player" };
 		car.AddComponent<PhotonView>();

@@ -199,8 +199,8 @@ public class GdtTests
 		LeaderboardsConnector.Request(null, "xp", RT.AroundPlayer, 0, 5);
 		LeaderboardsConnector.Request(null, "xp", RT.Friends, 0, 50);
 		GameRun.Do("wait 5.1");
-		// Reported once, before its own count is set; the replaced request never ran.
-		Assert.Equal(new[] { -1 }, countSeen);
+		// Reported once, with its own count set; the replaced request never ran.
+		Assert.Equal(new[] { 60 }, countSeen);
 		Assert.Equal(new[] { 20, -1, 60 }, new[] { RT.All, RT.AroundPlayer, RT.Friends }.Select(LeaderboardsConnector.GetTotalEntryCount));
 		Assert.Equal(50, LeaderboardsConnector.Entries.Count);
 		Assert.Equal("FRND49", LeaderboardsConnector.Entries[49].User.Name);
@@ -242,7 +242,7 @@ public class GdtTests
 			data.Load("absent", (s, n, d) => { statuses.Add(s); Assert.Null(d); });
 			data.Delete("absent", (s, n) => statuses.Add(s));
 			data.Delete("missing/slot", (s, n) => statuses.Add(s));
-			Assert.Equal(new[] { SaveDataStatusGDT.LoadError, SaveDataStatusGDT.LoadError, SaveDataStatusGDT.OK, SaveDataStatusGDT.DeleteError }, statuses);
+			Assert.Equal(new[] { SaveDataStatusGDT.SaveError, SaveDataStatusGDT.LoadError, SaveDataStatusGDT.OK, SaveDataStatusGDT.DeleteError }, statuses);
 			bool reserved = false;
 			data.Reserve("slot", 1024, (s, n) => reserved = true);
 			Assert.False(reserved || Directory.EnumerateFileSystemEntries(dir).Any());

@@ -171,6 +171,12 @@ public class MainMenuTests
 		Assert.Equal(4, QualitySettings.GetQualityLevel());
 		Assert.Equal(1600, Screen.width);
 		Assert.Equal("Beautiful", GameObject.Find("currentQuality").GetComponent<UILabel>().text);
+
+		// A size saved on a display with more sizes than this one: the saved quality still applies and the options show the current size.
+		Boot("LinuxPlayer", null, ("resolution", 6), ("quality", 1));
+		Assert.Equal(1, QualitySettings.GetQualityLevel());
+		GameRun.Do("press OnPress_OpenOptions", "wait 1");
+		Assert.Equal(Screen.width + "x" + Screen.height, GameObject.Find("currentResolution").GetComponent<UILabel>().text);
 	}
 
 	[Fact]

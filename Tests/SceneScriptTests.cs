@@ -124,6 +124,12 @@ public class SceneScriptTests
 		Assert.False(Tutorial.DoingTutorial() || TutorialGUI.SP.endWindoww.activeSelf);
 		Assert.True(Tutorial.HasFinishedTutorial());
 		Assert.Equal(Language.Get("POPUP_MULTIPLAYERDISABLED", "MainMenu"), Popup);
+
+		// The button on a step before the last moves on without ending the tutorial.
+		GameRun.ToMainMenu();
+		GameRun.Do("type welcomeScreenInputName Ann", "press OnPress_WelcomeContinue", "press GoNextTut");
+		Assert.Equal(TutorialState.Garage, Tutorial.state);
+		Assert.False(Tutorial.HasFinishedTutorial());
 	}
 
 	[Fact]

@@ -294,6 +294,11 @@ public class StuntTests
 		GameRun.Do("wait 1", "key W 3");
 		Assert.Equal(2, LevelManager.SP.gapsHitPerLevel[0]);
 		Assert.Equal(new[] { 0, 1 }, new[] { PlayerPrefs.GetInt("Canyons gap 3"), PlayerPrefs.GetInt("Canyons gap 4") });
+
+		// Gap 1 chained to gap 3: driving on through gap 1 seconds after passing gap 3 on the ground earns no gap 1.
+		Object.FindObjectsOfType<GapTrigger>().Single(g => g.gapName == "Canyons gap 1").startingPoint = gaps.Single(g => g.gapName == "Canyons gap 3");
+		GameRun.Do("key W 6");
+		Assert.DoesNotContain(Stunting.currentSequence.combos.SelectMany(c => c.tricks).Concat(Stunting.currentCombo.tricks), t => t.trickString == "Canyons gap 1");
 	}
 
 	[Fact]

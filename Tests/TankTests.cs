@@ -49,7 +49,7 @@ public class TankTests
 	[Fact]
 	public void TheBattleSpawnsTheTankChosenInTheGarageAndNeverALockedOne()
 	{
-		// A profile whose car is the owned car 2: the tank garage starts with that index as its fallback.
+		// A profile whose car is the owned car 2, also the index of the locked Medium tank.
 		Boot.Setup("LinuxPlayer", GameRun.NewPrefsFile());
 		PlayerPrefs.SetInt("firstStartup", 1);
 		PlayerPrefs.SetInt("car2unlocked", 1);
@@ -61,8 +61,16 @@ public class TankTests
 		Assert.Equal("tank_scout(Clone)", Tank.name);
 		GameRun.Do("press OnPress_QuitGame", "wait 3");
 		GameRun.Do(PlayTankBattles.Split('|'));
-		// Light bought (and saved), then Scout chosen.
-		GameRun.Do("press OnPress_NextCar", "press OnPress_Unlock", "press OnPress_PrevCar", "press OnPress_SelectCar", "wait 5");
+		// Light bought (and saved), then back to the menu: the garage opens on Light, and the locked Medium shown at play falls back to it.
+		GameRun.Do("press OnPress_NextCar", "press OnPress_Unlock", "press OnPress_BackToMain", "wait 3");
+		Assert.Equal(1, GameRun.Scene);
+		GameRun.Do(PlayTankBattles.Split('|'));
+		GameRun.Do("press OnPress_NextCar", "press OnPress_SelectCar", "wait 5");
+		Assert.Equal("tank_light(Clone)", Tank.name);
+		GameRun.Do("press OnPress_QuitGame", "wait 3");
+		GameRun.Do(PlayTankBattles.Split('|'));
+		// Scout chosen.
+		GameRun.Do("press OnPress_PrevCar", "press OnPress_SelectCar", "wait 5");
 		Assert.Equal("tank_scout(Clone)", Tank.name);
 	}
 
@@ -78,14 +86,17 @@ public class TankTests
 		Assert.Equal(1, PM.totalTankMatches);
 		int cash = PM.GetCash();
 
-		// Two kills, as the tank combat (not in the first commit) would count them.
+		// Two kills, as the tank combat (not in the first commit) would count them; a bot with one and no other figures.
 		Battle.currentScore = 2;
+		EventTests.Bot("Ann", 1f);
+		GameManager.SP.RebuildAllPlayersArray();
 		GameRun.Do("wait 2");
 		Assert.Equal(0.1f, GameGUI.SP.carProgressBar.sliderValue, 3);
 		Assert.Equal(0.1f, GameGUI.SP.playerLevelProgressBar.sliderValue, 3);
 		GameRun.Do("wait 119");
 		Assert.False(Battle.enabled);
 		Assert.True(EventGUI.SP.TBSB_Parent.activeSelf);
+		Assert.All(new[] { EventGUI.SP.TBSB_Kills, EventGUI.SP.TBSB_Deaths, EventGUI.SP.TBSB_Wins }, l => Assert.Equal(2, l.text.Count(c => c == '\n')));
 		Assert.Equal("Reward\nKills\nDeaths\nSuicides\nAir shots\nLong shots", EventGUI.SP.extraStats3.text);
 		Assert.StartsWith("500\n0\n0\n", EventGUI.SP.extraStats4.text);
 		Assert.Equal(1.3f, EventGUI.SP.endLevel, 3);

@@ -87,7 +87,7 @@ public class Achievements : MonoBehaviour {
 	}
 
 	public void CheckCombo(Combo combo, int trickMultiplier){
-		int flipCount = 0;
+		bool frontflip = false, backflip = false;
 		foreach (Trick trick in combo.tricks){
 			if (trick.trickType == TrickType.Airtime){
 				CheckAchievement(Achievement.AIRTIME_6_SEC, trick.amount >= 6);
@@ -101,16 +101,15 @@ public class Achievements : MonoBehaviour {
 				// Rounds to the nearest whole flip: 2.5 becomes 3 and 0.4 becomes 0.
 				int flips = (int)(trick.amount+0.5f);
 				CheckAchievement(Achievement.TRIPLE_FRONTFLIP, flips >= 3);
-				if (flips > 0) flipCount++;
+				if (flips > 0) frontflip = true;
 			} else if (trick.trickType == TrickType.Backflip){
 				int flips = (int)(trick.amount+0.5f);
 				CheckAchievement(Achievement.TRIPLE_BACKFLIP, flips >= 3);
-				if (flips > 0) flipCount++;
+				if (flips > 0) backflip = true;
 			}
 		}
-		// flipCount counts frontflip and backflip tricks alike that round to at least one flip. It
-		// must be exactly two within this combo.
-		CheckAchievement(Achievement.FRONT_AND_BACKFLIP, flipCount == 2);
+		// Needs a frontflip and a backflip trick that each round to at least one flip.
+		CheckAchievement(Achievement.FRONT_AND_BACKFLIP, frontflip && backflip);
 		CheckAchievement(Achievement.HIGH_COMBO_SCORE, combo.score*trickMultiplier >= 10000);
 	}
 

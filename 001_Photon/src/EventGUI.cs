@@ -312,15 +312,27 @@ public class EventGUI : MonoBehaviour
             {
                 kills += color + (int)player.customProperties["kills"] + "\n[-]";
             }
+            else
+            {
+                kills += "\n";
+            }
 
             if (player.customProperties["deaths"] != null)
             {
                 deaths += color + (int)player.customProperties["deaths"] + "\n[-]";
             }
+            else
+            {
+                deaths += "\n";
+            }
 
             if (player.customProperties["totalwins"] != null)
             {
                 wins += color + (float)player.customProperties["totalwins"] + "\n[-]";
+            }
+            else
+            {
+                wins += "\n";
             }
         }
         TBSB_Players.text = playersString;
@@ -537,27 +549,38 @@ public class EventGUI : MonoBehaviour
 		specialMessageTopText.text = topText;
 		specialMessageBotText.text = botText;
 		
-		// Restarting cancels the previous timing, so only the latest call shrinks the label.
+		// Restarting cancels the previous timing, so only the latest call shrinks the labels.
 		StopCoroutine("SpecialMessageRoutine");
 		StartCoroutine("SpecialMessageRoutine", textShowTime);	
 	}
 	
 	/// <summary>
-	/// Animates feedbackText, the same label FeedbackRoutine scales, not the special-message
-	/// labels.
+	/// Shows the special-message background and grows its two labels as FeedbackRoutine grows
+	/// feedbackText, then shrinks the labels and hides the message again.
 	/// </summary>
 	IEnumerator SpecialMessageRoutine(float textShowTime)
 	{
-		feedbackText.transform.localScale = Vector3.zero;
+		specialMessageBackground.gameObject.SetActive(true);
+		specialMessageTopText.gameObject.SetActive(true);
+		specialMessageBotText.gameObject.SetActive(true);
+		specialMessageTopText.transform.localScale = Vector3.zero;
+		specialMessageBotText.transform.localScale = Vector3.zero;
 
 		float fadeInTime = 0.25f;
 							
 		// start animation
 
-        TweenScale.Begin(feedbackText.gameObject, fadeInTime, Vector3.one * 75).method = UITweener.Method.EaseOut;
+        TweenScale.Begin(specialMessageTopText.gameObject, fadeInTime, Vector3.one * 75).method = UITweener.Method.EaseOut;
+        TweenScale.Begin(specialMessageBotText.gameObject, fadeInTime, Vector3.one * 75).method = UITweener.Method.EaseOut;
 
 		yield return new WaitForSeconds(fadeInTime + textShowTime);
 		
-        TweenScale.Begin(feedbackText.gameObject, fadeInTime, Vector3.one * .001f).method = UITweener.Method.EaseIn;
+        TweenScale.Begin(specialMessageTopText.gameObject, fadeInTime, Vector3.one * .001f).method = UITweener.Method.EaseIn;
+        TweenScale.Begin(specialMessageBotText.gameObject, fadeInTime, Vector3.one * .001f).method = UITweener.Method.EaseIn;
+
+		yield return new WaitForSeconds(fadeInTime);
+		specialMessageBackground.gameObject.SetActive(false);
+		specialMessageTopText.gameObject.SetActive(false);
+		specialMessageBotText.gameObject.SetActive(false);
 	}
 }

@@ -134,7 +134,7 @@ public class EventManager : Photon.MonoBehaviour
 		{
 			MCSharePickups(newPlayer);
 
-			if (selectedRaceTrack > 0)
+			if (selectedRaceTrack != 0)
 			{
 				PhotonNetwork.RPC(photonViewEvents, "SetRaceTrack", newPlayer, selectedRaceTrack);
 			}
@@ -427,8 +427,8 @@ public class EventManager : Photon.MonoBehaviour
 				int moneyEvent = currentEvent.GetPlayerReward();
 				if(moneyEvent > 10000)
 				{
+					Debug.LogError("ERROR PAT, imba event reward "+curEventType+" cash="+moneyEvent);
 					moneyEvent = 10000;
-					Debug.LogError("ERROR PAT, imba event reward "+curEventType+" cash="+(moneyEvent  / 10000));
 				}
 				eventPlayerMoneyReward += moneyEvent;
 			}

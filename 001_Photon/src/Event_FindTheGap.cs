@@ -70,7 +70,7 @@ public class Event_FindTheGap : BaseEvent
                 photonView.RPC("GameOver", PhotonTargets.Others, winner);
             if (targetTrigger != null)
                 targetTrigger.SetGapColor(origColor);
-            EventEnd(null);
+            EventEnd(winner);
         }
     }
 

@@ -52,6 +52,8 @@ public class Event_KingOfTheCrown : BaseEvent
         // Only the master reassigns, and only when the leaving player held the bomb.
         if (disconnected == currentTarget && PhotonNetwork.isMasterClient)
         {
+            // The departed holder no longer blocks the change, so the new one is taken at once.
+            currentTarget = null;
             AssignRandomNewTarget(disconnected);
         }
     }
@@ -66,13 +68,12 @@ public class Event_KingOfTheCrown : BaseEvent
         double timeNow = PhotonNetwork.time;
         double timeDelta = timeNow - targetStartTime;
 
-        // On the master, a change more than 2 s after the last one is accepted and relayed. Within
-        // 2 s it is dropped while a holder exists, which stops instant pass-backs on collision.
-        // With no holder it is applied locally only. Other clients apply whatever the master
-        // sends.
+        // On the master, a change more than 2 s after the last one, or one with no holder, is
+        // accepted and relayed. Within 2 s it is dropped while a holder exists, which stops
+        // instant pass-backs on collision. Other clients apply whatever the master sends.
         if (PhotonNetwork.isMasterClient)
         {
-            if (timeDelta > 2)//if our game is actually running
+            if (timeDelta > 2 || currentTarget == null)//if our game is actually running
                 photonView.RPC("NewTarget", PhotonTargets.Others, newTarget);
             else if (currentTarget != null) //if master client has jurisdiction and prev one is null (player left)
                 return;

@@ -210,7 +210,7 @@ public class GameGUI : MonoBehaviour
             // Below half progress the label keeps whatever color it already has.
             if (progress > 0.5f)
             {
-                completionRingsFound.color = new Color(redValue, greenValue, 0, 255);
+                completionRingsFound.color = new Color(redValue / 255f, greenValue / 255f, 0);
             }
 
 
@@ -222,7 +222,7 @@ public class GameGUI : MonoBehaviour
             greenValue = (progress <= 0.5f) ? (int)(progress * 2 * 255) : 255;
             if (progress > 0.5f)
             {
-                completionEvents.color = new Color(redValue, greenValue, 0, 255);
+                completionEvents.color = new Color(redValue / 255f, greenValue / 255f, 0);
             }
 
 
@@ -234,7 +234,7 @@ public class GameGUI : MonoBehaviour
             greenValue = (progress <= 0.5f) ? (int)(progress * 2 * 255) : 255;
             if (progress > 0.5f)
             {
-                completionScore.color = new Color(redValue, greenValue, 0, 255);
+                completionScore.color = new Color(redValue / 255f, greenValue / 255f, 0);
             }
 
 
@@ -409,8 +409,8 @@ public class GameGUI : MonoBehaviour
             MobileGUI.SP.OnDisable();
         }
         mobileButtons.gameObject.SetActive(false);
-        multiplierObject.transform.localPosition = new Vector3(multiplierObject.transform.localPosition.x, 175.3572f, multiplierObject.transform.localPosition.x);
-        nitroObject.transform.localPosition = new Vector3(-85f, 54f, nitroObject.transform.localPosition.x);
+        multiplierObject.transform.localPosition = new Vector3(multiplierObject.transform.localPosition.x, 175.3572f, multiplierObject.transform.localPosition.z);
+        nitroObject.transform.localPosition = new Vector3(-85f, 54f, nitroObject.transform.localPosition.z);
     }
 
     public void SetIntroText(string text_key)

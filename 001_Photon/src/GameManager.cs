@@ -899,7 +899,7 @@ public class GameManager : Photon.MonoBehaviour
 		// resend.
 		allPlayers = GameObject.FindGameObjectsWithTag ("Player");
 		foreach (GameObject p in allPlayers) {
-			if (p != null && p.GetPhotonView ().owner == player) {
+			if (p != null && p.GetPhotonView () != null && p.GetPhotonView ().owner == player) {
 				return p;
 			}
 		}

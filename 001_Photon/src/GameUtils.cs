@@ -390,6 +390,12 @@ public class GameUtils : MonoBehaviour {
                 break;
             }
         }
+
+        // Cut off what follows the number before the separators are counted and removed.
+        if(endPos != -1) {
+            price = price.Substring(0, endPos);
+            endPos = -1;
+        }
         
         // have to clean the price of weird locales
         if(digits == 0) {

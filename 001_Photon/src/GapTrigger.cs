@@ -84,7 +84,7 @@ public class GapTrigger : MonoBehaviour
             //about to be triggered in air
             foreach (KeyValuePair<GameObject, float> item in aboutToTakeOff) {
                 if (!item.Key.GetComponent<VehiclePhysics>().chassis.onGround) {
-                    if (item.Value < Time.time + 1f) {
+                    if (item.Value > Time.time - 1f) {
                         triggerList.Add(item.Key);
                     }
                     // Removing inside foreach invalidates the enumerator; the break leaves the

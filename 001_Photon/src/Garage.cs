@@ -17,6 +17,7 @@ public class Garage : MonoBehaviour
 
 	public static bool openNewsVan;
 	static int origSelectedCar;
+	static int origSelectedTank;
 
 	private bool loadingGame;
 	
@@ -37,6 +38,7 @@ public class Garage : MonoBehaviour
 		// Captured before the news-van override below, so leaving the garage restores the player's
 		// own choice rather than the forced one.
 		origSelectedCar = PlayerManager.SP.selectedCar;
+		origSelectedTank = PlayerManager.SP.selectedTank;
 
 		if (openNewsVan)
 		{
@@ -360,9 +362,9 @@ public class Garage : MonoBehaviour
 		{
 			if (!PlayerManager.SP.tankUnlocked[PlayerManager.SP.selectedTank])
 			{
-				// origSelectedCar may hold a car index here, since Start takes it from
-				// selectedCar. Anything outside 0..numTanks-1, or a locked tank, falls back to tank 0.
-				PlayerManager.SP.selectedTank = origSelectedCar;
+				// Reverts to the tank selected on entry or bought since; should that be out of
+				// 0..numTanks-1 or locked, it falls back to tank 0.
+				PlayerManager.SP.selectedTank = origSelectedTank;
 				
 				if (PlayerManager.SP.selectedTank < 0 || 
 				    PlayerManager.SP.selectedTank >= PlayerManager.SP.numTanks ||
@@ -428,7 +430,7 @@ public class Garage : MonoBehaviour
 			if (!PlayerManager.SP.tankUnlocked[PlayerManager.SP.selectedTank] && 
 			    cost <= PlayerManager.SP.GetCash())
 			{
-				origSelectedCar = PlayerManager.SP.selectedTank;
+				origSelectedTank = PlayerManager.SP.selectedTank;
 
 				// remove money
 				PlayerManager.SP.GiveCash(-cost);

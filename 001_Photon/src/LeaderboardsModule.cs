@@ -48,9 +48,9 @@ public class LeaderboardsModule : LeaderboardsModuleSkeleton {
       // This is cleared before OnRequestDone, so a handler can request again without the new
       // request being dropped.
       requestPending = false;
-      OnRequestDone(true);
-      // This is set after OnRequestDone, so RequestDone handlers still read the previous count.
+      // Set before OnRequestDone, so RequestDone handlers read the count of this answer.
       m_totalEntryCount[(int)pendingRequestType] = maxEntries;
+      OnRequestDone(true);
     }
   }
 

@@ -354,7 +354,7 @@ public void AddStatHighestCombo(int score){
 		return;
 	}
 	if(currentLevel < 4) {
-		statsHighestCombo[currentLevel] = score;
+		statsHighestCombo[currentLevel] = Mathf.Max(statsHighestCombo[currentLevel], score);
 	}
 }
 public void AddStatCratePickup(){

@@ -217,14 +217,12 @@ public class LevelSelectGUI : MonoBehaviour {
 				int value = LevelManager.SP.gapsHitPerLevel[lvl];
 				completionRingsFound.text = value + "/" + levelTarget;
 				
-				// At or below half, the label color is left as it is. Above half, it fades from
-				// yellow to green. For example, 3/4 gives red 127 and green 255.
+				// The label fades from red through yellow at half to green. For example, 1/4 gives
+				// red 255 and green 127, and 3/4 gives red 127 and green 255.
 				float p = (float)value / levelTarget;
 				int r = p <= 0.5f ? 255 : (int)(255 * (1 - p) * 2);
 				int g = p <= 0.5f ? (int)((p * 2) * 255) : 255;
-				if (p > 0.5f) {
-					completionRingsFound.color = new Color(r / 255f, g / 255f, 0);
-				}
+				completionRingsFound.color = new Color(r / 255f, g / 255f, 0);
 
 				//events found
 				levelTarget = LevelManager.SP.GetLevelTargetEventsWon(lvl);
@@ -234,9 +232,7 @@ public class LevelSelectGUI : MonoBehaviour {
 				p = (float)value / levelTarget;
 				r = p <= 0.5f ? 255 : (int)(255 * (1 - p) * 2);
 				g = p <= 0.5f ? (int)((p * 2) * 255) : 255;
-				if (p > 0.5f) {
-					completionEvents.color = new Color(r / 255f, g / 255f, 0);
-				}
+				completionEvents.color = new Color(r / 255f, g / 255f, 0);
 
 				//event score maximum
 				levelTarget = LevelManager.SP.GetLevelTargetScore(lvl);
@@ -246,9 +242,7 @@ public class LevelSelectGUI : MonoBehaviour {
 				p = (float)value / levelTarget;
 				r = p <= 0.5f ? 255 : (int)(255 * (1 - p)*2);
 				g = p <= 0.5f ? (int)((p*2) * 255) : 255;
-				if (p > 0.5f) {
-					completionScore.color = new Color(r / 255f, g / 255f, 0);
-				}
+				completionScore.color = new Color(r / 255f, g / 255f, 0);
 				// The hint shows only for levels 0 to 2 and is blank in the demo.
 				if (lvl + 1 < 4) {
 					completeThis.text = GameUtils.buildSettings.demoVersion ? "" : Language.Get("LEVEL_COMPLETETHIS", "MainMenu");

@@ -628,7 +628,7 @@ public class MainMenuGUI : MonoBehaviour
 		mainTween.method = UITweener.Method.EaseInOut;
 
 		playerStats1.GetComponent<TweenAlpha>().Play(false);
-		playerStats2.GetComponent<TweenAlpha>().Play(true);
+		playerStats2.GetComponent<TweenAlpha>().Play(false);
 
 	}
 

@@ -29,10 +29,10 @@ public class OptionsController : MonoBehaviour
 
 		FetchResolutions();
 
-		if (PlayerPrefs.GetInt("resolution", -1) != -1)
+		if (PlayerPrefs.GetInt("resolution", -1) != -1 && PlayerPrefs.GetInt("resolution", -1) < resolutionsList.Count)
 		{
 			// The saved value is an index into the deduplicated list. It only names the same size
-			// while Screen.resolutions lists the same sizes.
+			// while Screen.resolutions lists the same sizes; past its end the current size shows.
 			currentResolution.text = resolutionsList[PlayerPrefs.GetInt("resolution", -1)];
 			currentResolutionIndex = PlayerPrefs.GetInt("resolution", -1);
 		}
@@ -94,7 +94,7 @@ public class OptionsController : MonoBehaviour
 	{
 		FetchResolutions();
 		int selectedResolution = PlayerPrefs.GetInt("resolution", -1);
-		if(selectedResolution != -1)
+		if(selectedResolution != -1 && selectedResolution < resolutions.Length)
 			SetResolution(selectedResolution);
 	}
 			

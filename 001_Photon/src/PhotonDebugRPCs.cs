@@ -177,6 +177,7 @@ public class PhotonDebugRPCs : SingletonMonobehaviour<PhotonDebugRPCs>
         if (FancyButton("Hide screen"))
         {
             Destroy(this);
+            GUILayout.EndScrollView();
             return;
         }
 
@@ -531,7 +532,8 @@ public class PhotonDebugRPCs : SingletonMonobehaviour<PhotonDebugRPCs>
         }
 
         /// <summary>
-        /// The format is always applied to value, using the given args.
+        /// The format is applied to value only when args are given, so a plain value is written
+        /// as it is.
         /// </summary>
         private void Write(string value, params object[] args)
         {
@@ -539,7 +541,7 @@ public class PhotonDebugRPCs : SingletonMonobehaviour<PhotonDebugRPCs>
             // spaces.
             var space = new string(' ', this._level * this._indentSize);
 
-            if (args != null)
+            if (args != null && args.Length > 0)
                 value = string.Format(value, args);
 
             this._stringBuilder.AppendLine(space + value);

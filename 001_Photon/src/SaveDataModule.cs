@@ -43,8 +43,8 @@ public class SaveDataModule : SaveDataModuleSkeleton {
     try {
       File.WriteAllBytes(GetFullPath(name), data);
     } catch (System.Exception x) {
-      status = SaveDataStatusGDT.LoadError;
-      Debug.LogError("Loaderror: "+ x);
+      status = SaveDataStatusGDT.SaveError;
+      Debug.LogError("Save error: "+ x);
     }
     if (onSave != null) {
       onSave(status, name);

@@ -1,5 +1,6 @@
 public enum SaveDataStatusGDT {
   OK,
   LoadError,
+  SaveError,
   DeleteError
 }

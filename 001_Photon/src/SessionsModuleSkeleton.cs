@@ -87,11 +87,10 @@ public abstract class SessionsModuleSkeleton {
   }
 
   /// <summary>
-  /// Uses the same state as JoinSession, so the two joins cannot be told apart by state.
+  /// Joins as JoinSession does, so the two joins cannot be told apart by state.
   /// </summary>
   public virtual bool JoinSessionWithHandle(string handle) {
-    m_currentState = Session_State.Session_State_JOIN;
-    return true;
+    return JoinSession(handle);
   }
 
   public virtual bool InviteToSession(string inviteMessage, int openSlots) {

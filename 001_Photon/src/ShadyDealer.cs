@@ -62,8 +62,8 @@ public class ShadyDealer : MonoBehaviour
         mesh.parent = graphicTransCopy;
         mesh.localPosition = Vector3.zero;
         //skidmarks and such
-        foreach (Transform item in transform) {
-            item.parent = graphicTransCopy;
+        for (int i = transform.childCount - 1; i >= 0; i--) {
+            transform.GetChild(i).parent = graphicTransCopy;
         }
     }
 

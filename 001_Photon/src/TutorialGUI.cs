@@ -17,7 +17,7 @@ public class TutorialGUI : MonoBehaviour
 	public void GoNextTut()
 	{
 		Tutorial.NextTut();
-		Tutorial.EndTutorial();
+		EndTutorial();
 	}
 
 	public void SetTutorial()

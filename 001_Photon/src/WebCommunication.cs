@@ -11,7 +11,7 @@ public class WebCommunication : MonoBehaviour
 	{
 		Object.DontDestroyOnLoad(this);
 		CheckURL();
-		Invoke("Invoke", 5f);
+		Invoke("CheckURL", 5f);
 	}
 
 	void CheckURL()
