@@ -75,7 +75,7 @@ public class Event_KingOfTheCrown : BaseEvent
         {
             if (timeDelta > 2 || currentTarget == null)//if our game is actually running
                 photonView.RPC("NewTarget", PhotonTargets.Others, newTarget);
-            else if (currentTarget != null) //if master client has jurisdiction and prev one is null (player left)
+            else //a holder exists and the last change was under 2 s ago
                 return;
         }
 

@@ -394,7 +394,6 @@ public class GameUtils : MonoBehaviour {
         // Cut off what follows the number before the separators are counted and removed.
         if(endPos != -1) {
             price = price.Substring(0, endPos);
-            endPos = -1;
         }
         
         // have to clean the price of weird locales
@@ -427,12 +426,7 @@ public class GameUtils : MonoBehaviour {
         float rtnVal = -1;
         
         
-        if(endPos == -1) {
-            rtnVal = float.Parse(price.Substring(startPos), CultureInfo.InvariantCulture);
-        }
-        else {
-            rtnVal = float.Parse(price.Substring(startPos, endPos - startPos), CultureInfo.InvariantCulture);
-        }
+        rtnVal = float.Parse(price.Substring(startPos), CultureInfo.InvariantCulture);
         
         return rtnVal; // sometimes we get multiple currency signs after the price such as "CLP$" in Chile
     }
